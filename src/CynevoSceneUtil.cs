@@ -1,0 +1,31 @@
+using UnityEngine;
+
+public class CynevoSceneUtil : MonoBehaviour {
+
+	
+    public CynevoSceneUtil()
+	{
+	}
+
+	/// <summary>
+	/// Sets the layer on obj and every descendant, depth first. A null obj does nothing.
+	/// </summary>
+	static public void SetLayerRecursively( GameObject obj, int newLayer )
+	{
+		if (null == obj)
+		{
+			return;
+		}
+		
+		obj.layer = newLayer;
+		
+		foreach (Transform child in obj.transform)
+		{
+			if (null == child)
+			{
+				continue;
+			}
+			SetLayerRecursively( child.gameObject, newLayer );
+		}
+	}
+}

@@ -1,0 +1,15 @@
+namespace Moments
+{
+    /// <summary>
+    /// Marks a serialized field with a lower bound, stored in min.
+    /// </summary>
+    public sealed class MinAttribute : UnityEngine.PropertyAttribute
+    {
+        public readonly float min;
+
+        public MinAttribute(float min)
+        {
+            this.min = min;
+        }
+    }
+}
