@@ -629,6 +629,7 @@ public class HomeScreen : MonoBehaviour
 		GameController.Instance.nextBallObject.SetActive(value: true);
 		GameController.Instance.puzzleObj.SetActive(value: true);
 		homeScreenshot.SetActive(value: false);
+		GameController.Instance.cameraInPos = true;
 		AdNetworkManager.Instance.cacheInterstitial();
 	}
 

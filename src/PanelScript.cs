@@ -23,8 +23,8 @@ public class PanelScript : MonoBehaviour
     private void OnMouseDown()
     {
         Debug.Log("HA");
-        // Sprite index and colour code do not advance together. A and S both show sprite 5 but set
-        // colours 9 and 5. Any other key changes nothing.
+        // Mirrors EditorController's keys: A shows sprite 5 for colour 9, S shows sprite 4 for colour
+        // 5. Any other key changes nothing.
         if(key=="Q"){
             editor.currentBall.GetComponent<SpriteRenderer>().sprite = editor.ballSprites[0];
             editor.currentColor = 1;
@@ -41,7 +41,7 @@ public class PanelScript : MonoBehaviour
             editor.currentBall.GetComponent<SpriteRenderer>().sprite = editor.ballSprites[5];
             editor.currentColor = 9;
         } else if(key=="S"){
-            editor.currentBall.GetComponent<SpriteRenderer>().sprite = editor.ballSprites[5];
+            editor.currentBall.GetComponent<SpriteRenderer>().sprite = editor.ballSprites[4];
             editor.currentColor = 5;
         }
     }
