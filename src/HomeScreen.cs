@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
+using Mew.Localization;
 
 /// <summary>
 /// Home menu controller. It lays out the UI in screen fractions, steps the selected level, and runs

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using Mew.Localization;
 
 /// <summary>
 /// Settings screen: lays out its buttons relative to the current screen size, animates them in and

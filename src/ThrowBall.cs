@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Xml.Serialization;
 using System.Collections.Generic;
+using Mew.Localization;
 
 /// <summary>
 /// A launched ball: moves straight up each physics step, probes the hex grid ahead for a hit, and
