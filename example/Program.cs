@@ -52,6 +52,7 @@ public static class Program
         Scenes.Workspace = ws;
         Scenes.Register();
         Host.LoadScene(scene);
+        Commands.seen = null;
     }
 
     static string FindSrc()
@@ -85,14 +86,20 @@ public static class Commands
         return o.ToString();
     }
 
+    // The scene whose objects have had a frame; Unity delivers pointer events only after the
+    // first frame of a scene, when every Start has run.
+    internal static string seen;
+
     static void Do(string[] a, StringBuilder o)
     {
         string cmd = a[0];
         int n = a.Length - 1;
+        if (seen != Host.sceneName && cmd is "click" or "press" or "release" or "hover" or "call") Host.Frame();
+        seen = Host.sceneName;
         switch (cmd)
         {
             case "frames": Host.Run(int.Parse(a[1])); return;
-            case "scene": Host.LoadScene(a[1]); return;
+            case "scene": Host.LoadScene(a[1]); seen = null; return;
             case "state": State(o); return;
             case "mouse": Host.SetMouse(F(a[1]), F(a[2])); Host.Frame(); return;
             case "tap":
@@ -110,13 +117,13 @@ public static class Commands
             case "click":
                 var b = g.GetComponent<UnityEngine.UI.Button>();
                 if (b == null) { o.AppendLine(a[1] + " has no button"); return; }
-                if (!Shown(g)) { o.AppendLine(a[1] + " is not shown"); return; }
+                if (!g.activeInHierarchy) { o.AppendLine(a[1] + " is not shown"); return; }
                 b.onClick.Invoke();
                 break;
             case "press":
             case "release":
             case "hover":
-                if (!Shown(g)) { o.AppendLine(a[1] + " is not shown"); return; }
+                if (!g.activeInHierarchy) { o.AppendLine(a[1] + " is not shown"); return; }
                 if (cmd == "press") Host.PressMouse();
                 if (cmd == "release") Host.ReleaseMouse();
                 g.SendMessage(cmd == "press" ? "OnMouseDown" : cmd == "release" ? "OnMouseUp" : "OnMouseOver", SendMessageOptions.DontRequireReceiver);
@@ -143,13 +150,6 @@ public static class Commands
             if (t != null && t.text == name && x.transform.parent != null && x.activeSelf) return x.transform.parent.gameObject;
         }
         return null;
-    }
-
-    static bool Shown(GameObject g)
-    {
-        for (var t = g.transform; t != null; t = t.parent)
-            if (!t.gameObject.activeSelf) return false;
-        return true;
     }
 
     static void Call(GameObject g, string method, string[] args, StringBuilder o)

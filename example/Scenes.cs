@@ -91,6 +91,7 @@ public static class Scenes
         var gc = gcObj.AddComponent<GameController>();
         var puzzleObj = O("Puzzle", gcObj);
         var puzzle = puzzleObj.AddComponent<Puzzle>();
+        EmptyArrays(puzzle);
         puzzleObj.AddComponent<Rigidbody2D>();
         puzzle.limits = O("Limits", puzzleObj);
         Sr(puzzle.limits, "Sprites/Limits");
@@ -198,6 +199,7 @@ public static class Scenes
         st.restoreButton = Btn("VideoAdsButton", stObj, st.toggleVideoAds);
         st.restoreText = Txt("VideoAdsText", st.restoreButton);
         st.closed = Img("VideoAdsClosed", stObj).gameObject;
+        st.closed.SetActive(false);
         st.removeAdsButton = Btn("RemoveAdsButton", stObj, st.BuyRemoveAds);
         st.removeAdsText = Txt("RemoveAdsText", st.removeAdsButton);
         Btn("RestorePurchasesButton", stObj, iap.RestorePurchases, 540, 200);
@@ -232,6 +234,7 @@ public static class Scenes
         var eObj = O("EditorController");
         var e = eObj.AddComponent<EditorController>();
         e.workspace = Workspace;
+        EmptyArrays(e);
         e.puzzleObj = O("Puzzle");
         e.limits = O("Limits");
         Sr(e.limits, "Sprites/Limits");
@@ -252,6 +255,13 @@ public static class Scenes
         if (parent != null) g.transform.parent = parent.transform;
         g.transform.localPosition = new Vector3(x, y, z);
         return g;
+    }
+
+    // A scene file holds every public array field, empty when the inspector left it so: never null.
+    static void EmptyArrays(Component c)
+    {
+        foreach (var f in c.GetType().GetFields())
+            if (f.FieldType == typeof(float[]) && f.GetValue(c) == null) f.SetValue(c, new float[0]);
     }
 
     static SpriteRenderer Sr(GameObject g, string sprite = null)

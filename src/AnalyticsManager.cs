@@ -110,6 +110,6 @@ public class AnalyticsManager : MonoBehaviour
 
     private void send(string eventName, Dictionary<string, object> data = null)
     {
-        Analytics.CustomEvent(eventName, data ?? new Dictionary<string, object>());
+        Analytics.CustomEvent(eventName, data);
     }
 }

@@ -9,7 +9,7 @@ public class iTween : MonoBehaviour
 {
 	char kind; // m: move, s: scale, v: value
 	Hashtable args;
-	bool local, started, dead;
+	bool local, started;
 	float time, delay, elapsed;
 	Vector3 from, to;
 
@@ -32,19 +32,13 @@ public class iTween : MonoBehaviour
 	// Removes every tween on the object without calling back.
 	public static void Stop(GameObject target)
 	{
-		foreach (iTween t in target.GetComponents<iTween>()) t.Kill();
-	}
-
-	void Kill()
-	{
-		dead = true;
-		Destroy(this);
+		foreach (iTween t in target.GetComponents<iTween>()) Destroy(t);
 	}
 
 	static void Launch(GameObject target, Hashtable args, char kind, bool jump)
 	{
 		// A new tween replaces a running one of the same kind, as in iTween.
-		foreach (iTween o in target.GetComponents<iTween>()) if (o.kind == kind) o.Kill();
+		foreach (iTween o in target.GetComponents<iTween>()) if (o.kind == kind) Destroy(o);
 		var t = target.AddComponent<iTween>();
 		t.kind = kind;
 		t.args = args;
@@ -80,7 +74,6 @@ public class iTween : MonoBehaviour
 
 	void Update()
 	{
-		if (dead) return;
 		if (delay > 0f)
 		{
 			delay -= Time.deltaTime;
@@ -102,7 +95,7 @@ public class iTween : MonoBehaviour
 		if (kind != 'v') Set(v);
 		else if (args["onupdate"] is string update) Send("onupdatetarget", update, v.x);
 		if (!done) return;
-		Kill();
+		Destroy(this);
 		if (args["oncomplete"] is string complete) Send("oncompletetarget", complete, args["oncompleteparams"]);
 	}
 

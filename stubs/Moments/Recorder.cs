@@ -35,6 +35,7 @@ namespace Moments
 		// Writes the kept frames (at least one) as a looping GIF, then reports its path.
 		public void Save()
 		{
+			Directory.CreateDirectory(Application.persistentDataPath);
 			string path = Path.Combine(Application.persistentDataPath, "clip_" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + ".gif");
 			using (var gif = new Image<Rgba32>(m_Width, m_Height))
 			{
