@@ -47,6 +47,7 @@ public static class Program
         Host.Reset();
         Application.dataPath = data ?? FindSrc();
         Application.persistentDataPath = persistent;
+        PlayerProfile.load();
         Application.systemLanguage = lang;
         Host.SetScreen(w, h);
         Scenes.Workspace = ws;
