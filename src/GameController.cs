@@ -156,6 +156,8 @@ public class GameController : MonoBehaviour
         recorder.Pause();
         endScreen.SetActive(true);
         gifPlayback.transform.localPosition = gifPlaybackPos;
+        // The preview's Start, which finds the recorder, runs before its first frame.
+        yield return null;
         gifPlayback.UpdatePlayback();
     }
 
