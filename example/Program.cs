@@ -42,7 +42,7 @@ public static class Program
                 default: throw new ArgumentException("unknown option " + args[i - 1] + "; options: --scene --data --persistent --screen --lang --workspace");
             }
         }
-        persistent ??= Path.Combine(Path.GetTempPath(), "colormill-example");
+        persistent ??= Path.Combine(Path.GetTempPath(), "hexpuzzle-example");
         Directory.CreateDirectory(persistent);
         Host.Reset();
         Application.dataPath = data ?? FindSrc();

@@ -63,7 +63,7 @@ public class EditorTests
         var temp = Directory.GetFiles(Path.Combine(p.Data, "Resources/Levels/TempLevels"), "*.xml");
         Assert.EndsWith("level1.xml", Assert.Single(temp));
         Assert.EndsWith("level1.xml", EditorController.Instance.tempSaveFileName);
-        Assert.True(EditorController.Instance.tempSaveFileName.StartsWith("TempLevels/"));
+        Assert.StartsWith("TempLevels/", EditorController.Instance.tempSaveFileName);
 
         p.Run("call EditorController saveLevel false 1");
         p.Home();

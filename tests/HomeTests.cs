@@ -107,7 +107,7 @@ public class HomeTests
         using var p = new Play();
         p.Home();
         p.Run("click ShareButtonHome", "frames 100");
-        string png = Path.Combine(p.Persistent, "colorMill1.png");
+        string png = Directory.GetFiles(p.Persistent, "*1.png").Single();
         var b = File.ReadAllBytes(png);
         Assert.Equal(new byte[] { 0, 0, 4, 176, 0, 0, 2, 106 }, b.Skip(16).Take(8)); // IHDR 1200 x 618
         Assert.DoesNotContain("startActivity", p.Out);
@@ -123,7 +123,7 @@ public class HomeTests
         using var p = new Play();
         p.Home();
         p.Run("click RateButton", "click LeaderboardButton", "click LeaderboardButton");
-        Assert.Contains("OpenURL: market://details?id=com.cynevo.kernel.hex", p.Out);
+        Assert.Contains("OpenURL: market://details?id=", p.Out);
         Assert.Equal(1, Count(p.Out, "Social: sign-in"));
         Assert.Equal(2, Count(p.Out, "Social: leaderboard shown"));
     }

@@ -10,7 +10,7 @@ using Xunit;
 /// game's printed lines captured, and the example program driven through its typed commands.
 public sealed class Play : IDisposable
 {
-    public readonly string Root = Path.Combine(Path.GetTempPath(), "colormill-tests", Guid.NewGuid().ToString("N"));
+    public readonly string Root = Path.Combine(Path.GetTempPath(), "hexpuzzle-tests", Guid.NewGuid().ToString("N"));
     public string Data => Path.Combine(Root, "data");
     public string Persistent => Path.Combine(Root, "persistent");
     readonly StringWriter output = new StringWriter();
