@@ -422,7 +422,6 @@ public class HomeScreen : MonoBehaviour
 	/// </summary>
 	public void decreaseLevelContinous()
 	{
-		gameStartable = false;
 		decreasingLevel = true;
 		increaseTime = 0;
 		maxIncreaseMode = 24;
@@ -439,7 +438,6 @@ public class HomeScreen : MonoBehaviour
 		increasingLevel = true;
 		increaseTime = 0;
 		maxIncreaseMode = 24;
-		gameStartable = false;
 	}
 
 	public void stopIncreasingLevel()

@@ -63,6 +63,8 @@ public class HomeTests
         Assert.Equal(2, Gc.currentLevel); // never past the highest reached
         p.Run("press LevelDown", "frames 30", "release LevelDown", "press LevelDown", "frames 30", "release LevelDown");
         Assert.Equal(1, Gc.currentLevel); // never below 1
+        p.Run("frames 30", "press LevelDown", "release LevelDown");
+        Assert.True(Gc.homeScreen.gameStartable); // an arrow pressed at its end leaves Play working
 
         PlayerProfile.debugMode = true;
         p.Run("press LevelUp");
