@@ -33,11 +33,6 @@ public class AnalyticsManager : MonoBehaviour
         send("levelStart", new Dictionary<string, object> { { "level", level } });
     }
 
-    public void trackLevelComplete(int level, int stars, int ballsLeft)
-    {
-        send("levelComplete", new Dictionary<string, object> { { "level", level }, { "stars", stars }, { "ballsLeft", ballsLeft } });
-    }
-
     public void trackLevelFail(int level, int reason, int ballsLeft)
     {
         send("levelFail", new Dictionary<string, object> { { "level", level }, { "reason", reason }, { "ballsLeft", ballsLeft } });

@@ -86,7 +86,6 @@ public class GameController : MonoBehaviour
     {
         endScreen.SetActive(false);
         updateLocalTexts();
-        AdNetworkManager.Instance.cacheAndShowBanner("home");
     }
 
     void Update()
@@ -144,7 +143,6 @@ public class GameController : MonoBehaviour
             {
                 PlayerProfile.setMaxReachedLevel(currentLevel + 1);
             }
-            AnalyticsManager.Instance.trackLevelComplete(currentLevel, stars, puzzle.ballsLeft);
         }
         yield return new WaitForSeconds(1f);
         endingLevel = false;

@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class AppLovin
 {
-	public const string AD_POSITION_CENTER = "center", AD_POSITION_BOTTOM = "bottom";
+	public const string AD_POSITION_BOTTOM = "bottom";
 	public static bool initialized;
 	static bool interstitial, rewarded;
 
@@ -38,12 +38,6 @@ public class AppLovin
 	}
 
 	public static bool IsIncentInterstitialReady() => rewarded;
-
-	public static void ShowRewardedInterstitial()
-	{
-		rewarded = false;
-		Log("rewarded video shown");
-	}
 
 	static void Log(string message) => Debug.Log("AppLovin: " + message);
 }

@@ -14,7 +14,6 @@ namespace UnityEngine
 	{
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
-		public bool mute { get; set; }
 		public float time { get; set; }
 		public bool isPlaying { get; private set; }
 		public void Play() => isPlaying = true;
@@ -50,8 +49,6 @@ namespace UnityEngine
 	{
 		public Vector2 velocity { get; set; }
 		public float angularVelocity { get; set; }
-		public bool isKinematic { get; set; }
-		public float gravityScale { get; set; } = 1f;
 	}
 
 	public class Collider2D : Behaviour { }

@@ -88,7 +88,6 @@ namespace UnityEngine
 			}
 			Purge();
 			Time.t += dt;
-			Time.frames++;
 		}
 
 		public static void Run(int frames)
@@ -112,7 +111,6 @@ namespace UnityEngine
 			pendingLoad = sceneName = null;
 			Input.Reset();
 			Time.t = 0;
-			Time.frames = 0;
 			Time.dt = 1f / 60;
 			Time.timeScale = 1;
 			Random.InitState(Random.Seed);
@@ -368,14 +366,11 @@ namespace UnityEngine
 	{
 		internal static double t;
 		internal static float dt = 1f / 60;
-		internal static int frames;
 		public static float time => (float)t;
 		public static float deltaTime => dt;
 		public static float smoothDeltaTime => dt;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static int frameCount => frames;
 		public static float timeScale { get; set; } = 1f;
-		public static float realtimeSinceStartup => (float)t;
 	}
 
 	public static class Screen
@@ -405,16 +400,13 @@ namespace UnityEngine
 		internal static Vector3 mouse;
 		internal static readonly List<int> queue = new List<int>(); // -1 press, -2 release, else a KeyCode
 		static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
-		static bool held, down, up;
+		static bool down, up;
 
 		public static Vector3 mousePosition => mouse;
 		public static bool GetMouseButtonDown(int button) => button == 0 && down;
 		public static bool GetMouseButtonUp(int button) => button == 0 && up;
-		public static bool GetMouseButton(int button) => button == 0 && held;
 		public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
-		public static bool GetKey(KeyCode key) => keys.Contains(key);
 		public static Touch[] touches => new Touch[0];
-		public static int touchCount => 0;
 		public static Touch GetTouch(int index) => touches[index];
 
 		// Applies queued input for the new frame; a press and a release of the mouse fall in separate frames.
@@ -427,8 +419,8 @@ namespace UnityEngine
 			{
 				if (e >= 0) keys.Add((KeyCode)e);
 				else if (wait |= e == -1 ? up : down) continue;
-				else if (e == -1) down = held = true;
-				else { up = true; held = false; }
+				else if (e == -1) down = true;
+				else up = true;
 				queue.Remove(e);
 			}
 		}
@@ -437,7 +429,7 @@ namespace UnityEngine
 		{
 			queue.Clear();
 			keys.Clear();
-			held = down = up = false;
+			down = up = false;
 			mouse = Vector3.zero;
 		}
 	}

@@ -192,7 +192,6 @@ namespace UnityEngine
 		public void StopCoroutine(string methodName) => Host.Stop(this, c => c.method == methodName);
 		public void StopCoroutine(IEnumerator routine) => Host.Stop(this, c => c.root == routine);
 		public void StopCoroutine(Coroutine routine) => Host.Stop(this, c => c == routine);
-		public void StopAllCoroutines() => Host.Stop(this, null);
 	}
 
 	public sealed class Coroutine

@@ -16,7 +16,6 @@ namespace UnityEngine
 	{
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
-		public Color backgroundColor { get; set; }
 		public RenderTexture targetTexture { get; set; }
 		public int pixelWidth => targetTexture ? targetTexture.width : Screen.width;
 		public int pixelHeight => targetTexture ? targetTexture.height : Screen.height;
@@ -41,13 +40,6 @@ namespace UnityEngine
 			return new Vector3(c.x + (p.x - pixelWidth / 2f) * u, c.y + (p.y - pixelHeight / 2f) * u, c.z + p.z);
 		}
 
-		public Vector3 WorldToScreenPoint(Vector3 w)
-		{
-			Vector3 c = transform.position;
-			float u = 2 * orthographicSize / pixelHeight;
-			return new Vector3((w.x - c.x) / u + pixelWidth / 2f, (w.y - c.y) / u + pixelHeight / 2f, w.z - c.z);
-		}
-
 		public void Render() { }
 	}
 
@@ -69,7 +61,6 @@ namespace UnityEngine
 	{
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
-		public bool flipX { get; set; }
 
 		// The sprite's size in units (pixels / pixelsPerUnit) times the world scale, as an axis-aligned box.
 		public override Bounds bounds
@@ -168,7 +159,6 @@ namespace UnityEngine
 		}
 
 		public void Apply() { }
-		public bool Resize(int width, int height) { Init(width, height); return true; }
 		public bool Reinitialize(int width, int height) { Init(width, height); return true; }
 
 		public byte[] EncodeToPNG()

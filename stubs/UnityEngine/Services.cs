@@ -21,7 +21,6 @@ namespace UnityEngine
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static RuntimePlatform platform => RuntimePlatform.Android;
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool isEditor => false;
 		// The scene loads at the end of the current frame.
 		public static void LoadLevel(string name) => Host.pendingLoad = name;
 		public static void OpenURL(string url) => Console.WriteLine("OpenURL: " + url);
@@ -153,13 +152,9 @@ namespace UnityEngine
 
 		public static void SetString(string key, string value) => Set(key, 's', value);
 		public static void SetInt(string key, int value) => Set(key, 'i', value.ToString(CultureInfo.InvariantCulture));
-		public static void SetFloat(string key, float value) => Set(key, 'f', value.ToString("R", CultureInfo.InvariantCulture));
 		public static string GetString(string key, string defaultValue = "") => Get(key, 's') ?? defaultValue;
 		public static int GetInt(string key, int defaultValue = 0) => Get(key, 'i') is string s ? int.Parse(s, CultureInfo.InvariantCulture) : defaultValue;
-		public static float GetFloat(string key, float defaultValue = 0f) => Get(key, 'f') is string s ? float.Parse(s, CultureInfo.InvariantCulture) : defaultValue;
 		public static bool HasKey(string key) => D.ContainsKey(key);
-		public static void DeleteKey(string key) { D.Remove(key); Save(); }
-		public static void DeleteAll() { D.Clear(); Save(); }
 
 		public static void Save()
 		{
@@ -260,18 +255,6 @@ namespace UnityEngine
 		internal static void Reset() => user = new LocalUser();
 		public static ILocalUser localUser => user;
 		public static void ShowLeaderboardUI() => Console.WriteLine("Social: leaderboard shown");
-
-		public static void ReportScore(long score, string board, Action<bool> callback)
-		{
-			Console.WriteLine("Social: score " + score + " on " + board);
-			callback?.Invoke(true);
-		}
-
-		public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
-		{
-			Console.WriteLine("Social: progress " + achievementID + " " + progress.ToString(CultureInfo.InvariantCulture));
-			callback?.Invoke(true);
-		}
 	}
 }
 
@@ -288,15 +271,9 @@ namespace UnityEngine.SocialPlatforms
 
 namespace UnityEngine.SceneManagement
 {
-	public struct Scene
-	{
-		public string name { get; internal set; }
-	}
-
 	public static class SceneManager
 	{
 		public static void LoadScene(string sceneName) => Application.LoadLevel(sceneName);
-		public static Scene GetActiveScene() => new Scene { name = Host.sceneName };
 	}
 }
 

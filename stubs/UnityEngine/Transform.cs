@@ -66,7 +66,6 @@ namespace UnityEngine
 		public Quaternion localRotation { get => Quaternion.Euler(0, 0, a); set => a = Norm(value.Z); }
 		public Quaternion rotation { get => Quaternion.Euler(0, 0, WA); set => a = Norm(value.Z - PA); }
 		public Vector3 eulerAngles { get => new Vector3(0, 0, Norm(WA)); set => a = Norm(value.z - PA); }
-		public Vector3 localEulerAngles { get => new Vector3(0, 0, a); set => a = Norm(value.z); }
 		public Vector3 right => Rot(WA, Vector3.right);
 		public Vector3 up => Rot(WA, Vector3.up);
 

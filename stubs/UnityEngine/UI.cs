@@ -9,8 +9,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction> calls = new List<UnityAction>();
 		public void AddListener(UnityAction call) => calls.Add(call);
-		public void RemoveListener(UnityAction call) => calls.Remove(call);
-		public void RemoveAllListeners() => calls.Clear();
 		public void Invoke()
 		{
 			foreach (var c in calls.ToArray()) c();
@@ -36,7 +34,6 @@ namespace UnityEngine.UI
 	public class Image : MaskableGraphic
 	{
 		public Sprite sprite { get; set; }
-		public float fillAmount { get; set; } = 1f;
 	}
 
 	public class RawImage : MaskableGraphic
@@ -46,7 +43,6 @@ namespace UnityEngine.UI
 
 	public class Selectable : MonoBehaviour
 	{
-		public bool interactable { get; set; } = true;
 	}
 
 	public class Button : Selectable
