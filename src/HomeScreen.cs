@@ -417,11 +417,9 @@ public class HomeScreen : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// Unlike increasing, this waits for the first repeat instead of stepping immediately on press.
-	/// </summary>
 	public void decreaseLevelContinous()
 	{
+		decreaseLevel();
 		decreasingLevel = true;
 		increaseTime = 0;
 		maxIncreaseMode = 24;

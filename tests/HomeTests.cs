@@ -61,9 +61,10 @@ public class HomeTests
 
         p.Run("press LevelUp", "frames 40", "release LevelUp");
         Assert.Equal(2, Gc.currentLevel); // never past the highest reached
-        p.Run("press LevelDown", "frames 30", "release LevelDown", "press LevelDown", "frames 30", "release LevelDown");
+        p.Run("press LevelDown", "release LevelDown");
+        Assert.Equal(1, Gc.currentLevel); // a tap steps down at once
+        p.Run("frames 30", "press LevelDown", "frames 30", "release LevelDown");
         Assert.Equal(1, Gc.currentLevel); // never below 1
-        p.Run("frames 30", "press LevelDown", "release LevelDown");
         Assert.True(Gc.homeScreen.gameStartable); // an arrow pressed at its end leaves Play working
 
         PlayerProfile.debugMode = true;
@@ -72,10 +73,10 @@ public class HomeTests
         p.Run("frames 40", "release LevelUp");
         Assert.Equal(GameConsts.MAX_LEVEL, Gc.currentLevel);
         Assert.True(Obj("MoreToCome").activeSelf);
-        p.Run("press LevelDown", "frames 23");
+        p.Run("press LevelDown", "frames 22");
         Assert.Equal(2, Gc.currentLevel);
         Assert.False(Obj("MoreToCome").activeSelf);
-        p.Run("frames 22", "release LevelDown"); // the second step comes after 22 frames, not 24
+        p.Run("frames 1", "release LevelDown"); // holding steps again on the 24th frame
         Assert.Equal(1, Gc.currentLevel);
     }
 
@@ -89,7 +90,7 @@ public class HomeTests
         Assert.True(Gc.preview);
         Assert.Empty(Gc.recorder.GetFrames());
 
-        p.Run("press LevelDown", "frames 23", "release LevelDown", "frames 30", "click PlayButton", "frames 5");
+        p.Run("press LevelDown", "release LevelDown", "frames 30", "click PlayButton", "frames 5");
         Assert.False(Gc.preview);
         Assert.False(Gc.cameraInPos);
         p.Run("frames 40");
