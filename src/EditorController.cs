@@ -3,6 +3,7 @@ using System.IO;
 using System;
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 using UnityEngine.UI;
 
 public class EditorController : MonoBehaviour
@@ -342,7 +343,9 @@ public class EditorController : MonoBehaviour
         Debug.Log("File written. " + data);
 
         currentLevel = level;
-        unsavedChanges = false;
+        // A temp save leaves the workspace file as it was, so its changes stay unsaved.
+        if (!temp)
+            unsavedChanges = false;
     }
 
     public string createLevelXML(int _level)
@@ -401,9 +404,9 @@ public class EditorController : MonoBehaviour
         for (int i = 0; i < speedChangeFrequencies.Length; i++)
         {
 
-            // Numbers use the current culture on write, and loadLevel parses them with float.Parse
-            // in the same culture, so both sides must run under one culture.
-            XMLData += speedChangeFrequencies[i];
+            // Numbers are written, and parsed by loadLevel and the game, in the invariant culture,
+            // so a level reads the same under any device language.
+            XMLData += speedChangeFrequencies[i].ToString(CultureInfo.InvariantCulture);
             if (i != speedChangeFrequencies.Length - 1)
             {
                 XMLData += ",";
@@ -415,7 +418,7 @@ public class EditorController : MonoBehaviour
         for (int i = 0; i < speeds.Length; i++)
         {
 
-            XMLData += speeds[i];
+            XMLData += speeds[i].ToString(CultureInfo.InvariantCulture);
             if (i != speeds.Length - 1)
             {
                 XMLData += ",";
@@ -427,7 +430,7 @@ public class EditorController : MonoBehaviour
         for (int i = 0; i < rotationSnapList.Length; i++)
         {
 
-            XMLData += rotationSnapList[i];
+            XMLData += rotationSnapList[i].ToString(CultureInfo.InvariantCulture);
             if (i != rotationSnapList.Length - 1)
             {
                 XMLData += ",";
@@ -439,17 +442,17 @@ public class EditorController : MonoBehaviour
         for (int i = 0; i < directionChangeFrequencies.Length; i++)
         {
 
-            XMLData += directionChangeFrequencies[i];
+            XMLData += directionChangeFrequencies[i].ToString(CultureInfo.InvariantCulture);
             if (i != directionChangeFrequencies.Length - 1)
             {
                 XMLData += ",";
             }
         }
         XMLData += "</directionChangeFrequencies>";
-        XMLData += "\n\t\t<startingDirection>" + startingDirection + "</startingDirection>";
-        XMLData += "\n\t\t<startingRotation>" + startingRotation + "</startingRotation>";
+        XMLData += "\n\t\t<startingDirection>" + startingDirection.ToString(CultureInfo.InvariantCulture) + "</startingDirection>";
+        XMLData += "\n\t\t<startingRotation>" + startingRotation.ToString(CultureInfo.InvariantCulture) + "</startingRotation>";
 
-        XMLData += "\n\t\t<popFrequency>" + popFrequency + "</popFrequency>";
+        XMLData += "\n\t\t<popFrequency>" + popFrequency.ToString(CultureInfo.InvariantCulture) + "</popFrequency>";
 
         XMLData += "\n\t\t<ballsLeft>" + ballsLeft + "</ballsLeft>";
         XMLData += "\n\t\t<threeStars>" + threeStars + "</threeStars>";
@@ -579,13 +582,13 @@ public class EditorController : MonoBehaviour
 
                             int colorL = Convert.ToInt16(Char.GetNumericValue(line[i]));
 
-                            // Colour 9, set by key A, uses the sixth sprite: it becomes 6 so that
-                            // colorL-1 gives index 5, matching checkInput.
+                            ball.SetColorInt(colorL);
+                            // Colour 9, set by key A, keeps its code but uses the sixth sprite: it
+                            // becomes 6 here so that colorL-1 gives index 5, matching checkInput.
                             if (colorL == 9)
                             {
                                 colorL = 6;
                             }
-                            ball.SetColorInt(colorL);
                             ball.GetComponent<SpriteRenderer>().sprite = ballSprites[colorL-1];
                             foreach(var eb in exitBalls)
                             {
@@ -610,7 +613,7 @@ public class EditorController : MonoBehaviour
             speedChangeFrequencies = new float[splSpeedChangeFrequenciesText.Length];
             for (int i = 0; i < splSpeedChangeFrequenciesText.Length; i++)
             {
-                speedChangeFrequencies[i] = float.Parse(splSpeedChangeFrequenciesText[i]);
+                speedChangeFrequencies[i] = float.Parse(splSpeedChangeFrequenciesText[i], CultureInfo.InvariantCulture);
             }
         }
         else
@@ -626,7 +629,7 @@ public class EditorController : MonoBehaviour
             speeds = new float[splSpeedsText.Length];
             for (int i = 0; i < splSpeedsText.Length; i++)
             {
-                speeds[i] = float.Parse(splSpeedsText[i]);
+                speeds[i] = float.Parse(splSpeedsText[i], CultureInfo.InvariantCulture);
             }
         }
         else
@@ -643,7 +646,7 @@ public class EditorController : MonoBehaviour
             rotationSnapList = new float[splStoppersText.Length];
             for (int i = 0; i < splStoppersText.Length; i++)
             {
-                rotationSnapList[i] = float.Parse(splStoppersText[i]);
+                rotationSnapList[i] = float.Parse(splStoppersText[i], CultureInfo.InvariantCulture);
             }
         }
         else
@@ -659,7 +662,7 @@ public class EditorController : MonoBehaviour
             directionChangeFrequencies = new float[splDirectionChangeFrequenciesText.Length];
             for (int i = 0; i < splDirectionChangeFrequenciesText.Length; i++)
             {
-                directionChangeFrequencies[i] = float.Parse(splDirectionChangeFrequenciesText[i]);
+                directionChangeFrequencies[i] = float.Parse(splDirectionChangeFrequenciesText[i], CultureInfo.InvariantCulture);
             }
         }
         else
@@ -671,7 +674,7 @@ public class EditorController : MonoBehaviour
 
         if (popFrequencyNode != null)
         {
-            popFrequency = float.Parse(popFrequencyNode.InnerText);
+            popFrequency = float.Parse(popFrequencyNode.InnerText, CultureInfo.InvariantCulture);
         }
         else
         {
@@ -709,7 +712,7 @@ public class EditorController : MonoBehaviour
 
         if (startingRotationNode != null)
         {
-            startingRotation = float.Parse(startingRotationNode.InnerText);
+            startingRotation = float.Parse(startingRotationNode.InnerText, CultureInfo.InvariantCulture);
         }
         else
         {
@@ -720,7 +723,7 @@ public class EditorController : MonoBehaviour
 
         if (startingDirectionNode != null)
         {
-            startingDirection = float.Parse(startingDirectionNode.InnerText);
+            startingDirection = float.Parse(startingDirectionNode.InnerText, CultureInfo.InvariantCulture);
         }
         else
         {

@@ -147,7 +147,7 @@ public class HomeScreen : MonoBehaviour
 
 	public RenderTexture newRT;
 
-	private Rect photoRect = new Rect(0f, 0f, UnityEngine.Screen.width, UnityEngine.Screen.height);
+	private Rect photoRect;
 
 	private bool increasingLevel;
 
@@ -244,6 +244,7 @@ public class HomeScreen : MonoBehaviour
 		// otherwise overwrite it.
 		if (emptyHomeScreen == null && !GameConsts.editorMode)
 		{
+			photoRect = new Rect(0f, 0f, UnityEngine.Screen.width, UnityEngine.Screen.height);
 			StartCoroutine(TakeEmptyScreenShot(UnityEngine.Screen.width, UnityEngine.Screen.height));
 		}
 		settingsController = settingsScene.GetComponent<SettingsScreen>();
@@ -575,6 +576,7 @@ public class HomeScreen : MonoBehaviour
 		if (settingsShowedUp)
 		{
 			settingsTransition = true;
+			settingsShowedUp = false;
 			iTween.MoveTo(homeScreenshot, iTween.Hash("x", 0, "y", -0.8f, "islocal", true, "onComplete", "zoomInComplete", "delay", 0, "time", 0.5f, "oncompletetarget", base.gameObject));
 			iTween.ScaleTo(homeScreenshot, new Vector3(screenshotDefaultScale * 1.83f, screenshotDefaultScale * 1.83f, 1f), 0.5f);
 			iTween.MoveTo(homeButton, iTween.Hash("x", 0, "y", -30f, "islocal", true, "time", 0.5));
@@ -676,6 +678,7 @@ public class HomeScreen : MonoBehaviour
 		// does not match the target block.
 		baseTexture.SetPixels(0, 0, 1200, 618, shareTemplate.GetComponent<SpriteRenderer>().sprite.texture.GetPixels());
 		baseTexture = compositeAlphaImage(baseTexture, snapper, 689, 30);
+		UnityEngine.Object.Destroy(snapper);
 		string levelString = GameController.Instance.currentLevel.ToString();
 		snapshotLevel = levelString;
 		if (levelString.Length == 1)
@@ -719,6 +722,7 @@ public class HomeScreen : MonoBehaviour
 		if (path == string.Empty)
 		{
 			byte[] bytes = baseTexture.EncodeToPNG();
+			UnityEngine.Object.Destroy(baseTexture);
 			path = System.IO.Path.Combine(Application.persistentDataPath, "colorMill" + levelString + ".png");
 			System.IO.File.WriteAllBytes(path, bytes);
 			// Gives the file write time to finish before the chooser opens.
@@ -740,7 +744,7 @@ public class HomeScreen : MonoBehaviour
 		intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TEXT"), "Reached Level " + GameController.Instance.currentLevel + " #colorMill");
 		if (!gif)
 		{
-			intentObject.Call<AndroidJavaObject>("setType", "image/jpeg");
+			intentObject.Call<AndroidJavaObject>("setType", "image/png");
 		}
 		else
 		{
@@ -759,8 +763,8 @@ public class HomeScreen : MonoBehaviour
 
 	/// <summary>
 	/// Blends the overlay onto the base using "over" alpha and writes fully opaque pixels. It reads
-	/// from the original base and writes to a new copy, which the caller must Apply. The overlay
-	/// must lie entirely inside the base at (cx, cy).
+	/// from the original base and writes to a new copy, which the caller must Apply; the original
+	/// is destroyed. The overlay must lie entirely inside the base at (cx, cy).
 	/// </summary>
 	private Texture2D compositeAlphaImage(Texture2D baseImage, Texture2D compositeImage, int cx, int cy)
 	{
@@ -779,6 +783,7 @@ public class HomeScreen : MonoBehaviour
 				texture2D.SetPixel(cx + j, cy + i, new Color(r, g, b, a));
 			}
 		}
+		UnityEngine.Object.Destroy(baseImage);
 		return texture2D;
 	}
 
@@ -857,7 +862,8 @@ public class HomeScreen : MonoBehaviour
 		}
 		changeLevelVisual();
 		image.Apply();
-		RenderTexture.active = currentRT;
+		cam.targetTexture = null;
+		RenderTexture.active = null;
 		emptyHomeScreen = Sprite.Create(image, new Rect(0f, 0f, resWidth, resHeight), new Vector2(0.5f, 0.5f));
 		GameController.Instance.GetComponent<AudioSource>().Play();
 		levelName.enabled = true;

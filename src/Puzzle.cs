@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using System.Xml;
+using System.Globalization;
 using System.Linq;
 
 public class Puzzle : MonoBehaviour
@@ -159,8 +160,8 @@ public class Puzzle : MonoBehaviour
 		iTween.MoveTo(GameController.Instance.gameCam.gameObject, iTween.Hash("x",pointInWorld.x,"y",pointInWorld.y,"time",0.2));
 	}
 
-	public void zoomGameCam() {
-		GameController.Instance.gameCam.orthographicSize *= 0.92f;
+	public void zoomGameCam(float size) {
+		GameController.Instance.gameCam.orthographicSize = size;
 	}
 
 	public void checkDirectionChange() {
@@ -481,7 +482,7 @@ public class Puzzle : MonoBehaviour
 		XmlNode popFrequencyNode = xmldoc.SelectSingleNode ("/level/rules/popFrequency");
 		if (popFrequencyNode != null) {
 			awaitingBallInvoke = true;
-			popFrequency = Convert.ToSingle (popFrequencyNode.InnerText);
+			popFrequency = Convert.ToSingle (popFrequencyNode.InnerText, CultureInfo.InvariantCulture);
 		} else {
 			popFrequency = -1f;
 		}
@@ -491,7 +492,7 @@ public class Puzzle : MonoBehaviour
 
 		XmlNode turnSpeedNode = xmldoc.SelectSingleNode ("/level/rules/turnSpeed");
 		if (turnSpeedNode != null)
-			turnSpeed = Convert.ToSingle (turnSpeedNode.InnerText);
+			turnSpeed = Convert.ToSingle (turnSpeedNode.InnerText, CultureInfo.InvariantCulture);
 
 
 		speedIndice = 0;
@@ -502,7 +503,7 @@ public class Puzzle : MonoBehaviour
 
 			speeds = new float[speedChangeStringSplitted.Length];
 			for (int i = 0; i < speedChangeStringSplitted.Length; i++) {
-				speeds [i] = float.Parse(speedChangeStringSplitted [i]);
+				speeds [i] = float.Parse(speedChangeStringSplitted [i], CultureInfo.InvariantCulture);
 			}
 		} else {
 			speeds = new float[0];
@@ -518,7 +519,7 @@ public class Puzzle : MonoBehaviour
 
 			this.rotationSnapList = new float[speedChangeStringSplitted.Length];
 			for (int i = 0; i < speedChangeStringSplitted.Length; i++) {
-				this.rotationSnapList [i] = float.Parse(speedChangeStringSplitted [i]);
+				this.rotationSnapList [i] = float.Parse(speedChangeStringSplitted [i], CultureInfo.InvariantCulture);
 			}
 		} else {
 			this.rotationSnapList = new float[0];
@@ -531,7 +532,7 @@ public class Puzzle : MonoBehaviour
 
 			this.speedChangeFrequencies = new float[speedChangeStringSplitted.Length];
 			for (int i = 0; i < speedChangeStringSplitted.Length; i++) {
-				this.speedChangeFrequencies [i] = float.Parse(speedChangeStringSplitted [i]);
+				this.speedChangeFrequencies [i] = float.Parse(speedChangeStringSplitted [i], CultureInfo.InvariantCulture);
 			}
 
 			awaitingSpeedInvoke = true;
@@ -547,7 +548,7 @@ public class Puzzle : MonoBehaviour
 
 			this.directionChangeFrequencies = new float[speedChangeStringSplitted.Length];
 			for (int i = 0; i < speedChangeStringSplitted.Length; i++) {
-				this.directionChangeFrequencies [i] = float.Parse(speedChangeStringSplitted [i]);
+				this.directionChangeFrequencies [i] = float.Parse(speedChangeStringSplitted [i], CultureInfo.InvariantCulture);
 			}
 
 			awaitingDirectionInvoke = true;
@@ -573,8 +574,8 @@ public class Puzzle : MonoBehaviour
 		transform.eulerAngles = new Vector3 (0, 0, 0);
 		XmlNode rotationNode = xmldoc.SelectSingleNode ("/level/rules/startingRotation");
 		if (rotationNode != null) {
-			transform.eulerAngles = new Vector3 (0, 0, float.Parse (rotationNode.InnerText));
-			startingRotation = new Vector3(0, 0, float.Parse (rotationNode.InnerText));
+			transform.eulerAngles = new Vector3 (0, 0, float.Parse (rotationNode.InnerText, CultureInfo.InvariantCulture));
+			startingRotation = new Vector3(0, 0, float.Parse (rotationNode.InnerText, CultureInfo.InvariantCulture));
 		}
 		
 		XmlNode directionNode = xmldoc.SelectSingleNode ("/level/rules/startingDirection");

@@ -94,7 +94,9 @@ public class ThrowBall : MonoBehaviour
         lifeTime += Time.deltaTime;
 
         // After 1.7 s with no hit the shot counts as a miss; only the most recent shot is counted,
-        // so an older pooled shot does not add misses or end the level.
+        // so an older shot only goes back to the pool and does not add misses or end the level.
+        if(lifeTime > 1.7f && GameController.Instance.lastThrownBall != this)
+            ObjectPool.Instance.killObject(gameObject);
         if(lifeTime > 1.7f && gameObject.activeSelf == true && GameController.Instance.lastThrownBall == this)
         {
             checkConsecutiveMisses();

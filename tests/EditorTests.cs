@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -34,8 +35,10 @@ public class EditorTests
         p.Run("press 12,10", "release 12,10");
         Assert.False(Cell(12, 10).isExitBall);
         Assert.Equal(0, Cell(12, 10).colorInt);
+        p.Run("key A", "press 9,10", "release 9,10");
 
-        ed.speeds = new[] { 20f, 0f };
+        CultureInfo.CurrentCulture = new CultureInfo("tr-TR"); // a comma decimal separator
+        ed.speeds = new[] { 20f, 0.5f };
         ed.ballsLeft = 9;
         p.Run("call EditorController saveLevel false 7");
         Assert.True(File.Exists(Path.Combine(p.Data, "Resources/Levels/LocalLevels/level7.xml")));
@@ -46,9 +49,9 @@ public class EditorTests
         ed.ballsLeft = 3;
 
         p.Run("call EditorController loadLevel 7");
-        Assert.Equal(new[] { 2, 2, 0, 0 }, new[] { 10, 11, 12, 13 }.Select(i => Cell(i, 10).colorInt));
+        Assert.Equal(new[] { 9, 2, 2, 0, 0 }, new[] { 9, 10, 11, 12, 13 }.Select(i => Cell(i, 10).colorInt));
         Assert.Equal(new[] { false, true, false, false }, new[] { 10, 11, 12, 13 }.Select(i => Cell(i, 10).isExitBall));
-        Assert.Equal(new[] { 20f, 0f }, ed.speeds);
+        Assert.Equal(new[] { 20f, 0.5f }, ed.speeds);
         Assert.Equal(9f, ed.ballsLeft);
         Assert.False(ed.unsavedChanges);
     }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Mew.Localization;
@@ -72,15 +73,24 @@ public class GameTests
         Assert.InRange(Board.transform.eulerAngles.z, 331f, 350f);
         p.Run("frames 60");
         Assert.Equal(10, Board.balls.Count);
+
+        using var q = new Play();
+        CultureInfo.CurrentCulture = new CultureInfo("tr-TR"); // a comma decimal separator
+        q.Level("10,10,1*", "<popFrequency>0.5</popFrequency>");
+        q.Home().Game().Run("frames 40");
+        Assert.True(Board.balls.Count > 1, "a ball pops in every 0.5 s");
     }
 
     [Fact] // job 6: shots at x = 0 miss a board lying off to the left
     public void Misses_SixShowAHint_OutOfBallsFails()
     {
         using var p = new Play();
-        p.Level("5,10,1*", ballsLeft: 6);
-        p.Home().Game();
-        for (int i = 0; i < 5; i++) p.Run(Tap, "frames 110");
+        p.Level("5,10,1*", ballsLeft: 7);
+        p.Home().Game().Run(Tap, "frames 20");
+        var earlier = Gc.lastThrownBall;
+        p.Run(Tap, "frames 110");
+        Assert.False(earlier.gameObject.activeSelf); // an earlier miss goes back to the pool
+        for (int i = 0; i < 4; i++) p.Run(Tap, "frames 110");
         Assert.Equal(5, Gc.consecutiveMisses);
         Assert.False(Gc.homeScreen.bottomWarningUp || Gc.failed);
         p.Run(Tap, "frames 110");

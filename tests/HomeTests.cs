@@ -36,6 +36,8 @@ public class HomeTests
         Assert.Equal("EN", LocalizationManager.currentLanguage);
         q.Home();
         Assert.Equal("Level 1", Text("LevelName"));
+        Assert.Null(Gc.homeScreen.homeCamera.targetTexture); // the empty-home capture gives the camera back
+        Assert.Null(RenderTexture.active);
     }
 
     [Fact] // job 2
@@ -116,7 +118,7 @@ public class HomeTests
         Assert.DoesNotContain("startActivity", p.Out);
         p.Run("frames 100");
         var line = p.Out.Split('\n').Single(l => l.StartsWith("startActivity"));
-        Assert.Contains("type=image/jpeg", line);
+        Assert.Contains("type=image/png", line);
         Assert.Contains("file://" + png, line);
     }
 
@@ -155,6 +157,9 @@ public class HomeTests
         Assert.True(Obj("Settings").activeSelf);
         p.Run("tap 1000 100", "frames 40");
         Assert.False(Obj("Settings").activeSelf);
+        p.Run("tap 1000 100", "frames 40"); // closed settings don't close again
+        p.Game();
+        Assert.False(Obj("PlayButton").activeInHierarchy);
 
         p.Home("--lang", "English");
         Assert.Equal(0, AudioListener.volume);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -15,6 +16,7 @@ public sealed class Play : IDisposable
     public string Persistent => Path.Combine(Root, "persistent");
     readonly StringWriter output = new StringWriter();
     readonly TextWriter console = Console.Out;
+    readonly CultureInfo culture = CultureInfo.CurrentCulture;
 
     public Play()
     {
@@ -81,6 +83,7 @@ public sealed class Play : IDisposable
     public void Dispose()
     {
         Console.SetOut(console);
+        CultureInfo.CurrentCulture = culture;
         PlayerProfile.debugMode = false;
         try { Directory.Delete(Root, true); } catch (IOException) { }
     }
