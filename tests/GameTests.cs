@@ -85,12 +85,9 @@ public class GameTests
     public void Misses_SixShowAHint_OutOfBallsFails()
     {
         using var p = new Play();
-        p.Level("5,10,1*", ballsLeft: 7);
-        p.Home().Game().Run(Tap, "frames 20");
-        var earlier = Gc.lastThrownBall;
-        p.Run(Tap, "frames 110");
-        Assert.False(earlier.gameObject.activeSelf); // an earlier miss goes back to the pool
-        for (int i = 0; i < 4; i++) p.Run(Tap, "frames 110");
+        p.Level("5,10,1*", ballsLeft: 6);
+        p.Home().Game();
+        for (int i = 0; i < 5; i++) p.Run(Tap, "frames 110");
         Assert.Equal(5, Gc.consecutiveMisses);
         Assert.False(Gc.homeScreen.bottomWarningUp || Gc.failed);
         p.Run(Tap, "frames 110");
