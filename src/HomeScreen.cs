@@ -178,65 +178,65 @@ public class HomeScreen : MonoBehaviour
 	/// </summary>
 	private void Start()
 	{
-		sharePanel.transform.position = new Vector2((float)UnityEngine.Screen.width * 0.5f, (float)UnityEngine.Screen.height * 0f);
-		sharePanel.GetComponent<RectTransform>().sizeDelta = new Vector2(UnityEngine.Screen.width, (float)UnityEngine.Screen.width * 0.07f);
-		float num = (float)UnityEngine.Screen.height / (float)UnityEngine.Screen.width;
-		int num2 = Mathf.RoundToInt((float)UnityEngine.Screen.width * 0.12f * num);
+		sharePanel.transform.position = new Vector2(Screen.width * 0.5f, Screen.height * 0f);
+		sharePanel.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, Screen.width * 0.07f);
+		float aspectRatio = (float)Screen.height / Screen.width;
+		int thumbnailWidth = Mathf.RoundToInt(Screen.width * 0.12f * aspectRatio);
 		thumbnail.transform.localPosition = new Vector2(0f, 11f);
-		thumbnail.GetComponent<RectTransform>().sizeDelta = new Vector2(num2, (float)UnityEngine.Screen.width * 0.12f);
-		thumbMasker.transform.position = new Vector2((float)UnityEngine.Screen.width * 0.07f, (float)UnityEngine.Screen.height * 0.04f);
-		thumbMasker.GetComponent<RectTransform>().sizeDelta = new Vector2((float)UnityEngine.Screen.width * 0.12f, (float)UnityEngine.Screen.width * 0.12f);
-		thumbnailOutliner.transform.position = new Vector2((float)UnityEngine.Screen.width * 0.07f, (float)UnityEngine.Screen.height * 0.04f);
-		thumbnailOutliner.GetComponent<RectTransform>().sizeDelta = new Vector2((float)UnityEngine.Screen.width * 0.13f, (float)UnityEngine.Screen.width * 0.13f);
-		sharePanelText.transform.position = new Vector2((float)UnityEngine.Screen.width * 0.5f, (float)(UnityEngine.Screen.height * 0));
-		sharePanelText.GetComponent<RectTransform>().sizeDelta = new Vector2((float)UnityEngine.Screen.width * 0.93f, (float)UnityEngine.Screen.height * 0.1f);
+		thumbnail.GetComponent<RectTransform>().sizeDelta = new Vector2(thumbnailWidth, Screen.width * 0.12f);
+		thumbMasker.transform.position = new Vector2(Screen.width * 0.07f, Screen.height * 0.04f);
+		thumbMasker.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width * 0.12f, Screen.width * 0.12f);
+		thumbnailOutliner.transform.position = new Vector2(Screen.width * 0.07f, Screen.height * 0.04f);
+		thumbnailOutliner.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width * 0.13f, Screen.width * 0.13f);
+		sharePanelText.transform.position = new Vector2(Screen.width * 0.5f, Screen.height * 0f);
+		sharePanelText.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width * 0.93f, Screen.height * 0.1f);
 		sharePanelText.fontSize = FontScaler.GetScaledFontSize(12);
-		titleImage.transform.position = new Vector2((float)UnityEngine.Screen.width * 0.5f, (float)UnityEngine.Screen.height * 0.85f);
-		titleImage.GetComponent<RectTransform>().sizeDelta = new Vector2((float)UnityEngine.Screen.width * 0.9f, (float)UnityEngine.Screen.width * 0.154f);
-		levelIncreaseButton.transform.position = new Vector2((float)UnityEngine.Screen.width * 0.87f, (float)UnityEngine.Screen.height * 0.52f);
-		levelIncreaseButton.GetComponent<RectTransform>().sizeDelta = new Vector2((float)UnityEngine.Screen.width * 0.17f, (float)UnityEngine.Screen.width * 0.17f);
-		levelDecreaseButton.transform.position = new Vector2((float)UnityEngine.Screen.width * 0.13f, (float)UnityEngine.Screen.height * 0.52f);
-		levelDecreaseButton.GetComponent<RectTransform>().sizeDelta = new Vector2((float)UnityEngine.Screen.width * 0.17f, (float)UnityEngine.Screen.width * 0.17f);
-		levelIncreaseIcon.GetComponent<RectTransform>().sizeDelta = new Vector2((float)UnityEngine.Screen.width * 0.17f, (float)UnityEngine.Screen.width * 0.17f);
-		levelDecreaseIcon.GetComponent<RectTransform>().sizeDelta = new Vector2((float)UnityEngine.Screen.width * 0.17f, (float)UnityEngine.Screen.width * 0.17f);
-		midCircle.GetComponent<RectTransform>().sizeDelta = new Vector2((float)UnityEngine.Screen.width * 0.516f, (float)UnityEngine.Screen.width * 0.516f);
-		menuHole.GetComponent<RectTransform>().sizeDelta = new Vector2(UnityEngine.Screen.width * 3, UnityEngine.Screen.width * 3);
-		shareButton.transform.position = new Vector2((float)UnityEngine.Screen.width * 0.5f, (float)UnityEngine.Screen.height * 0.35f);
-		shareButton.GetComponent<RectTransform>().sizeDelta = new Vector2((float)UnityEngine.Screen.width * 0.3f, (float)UnityEngine.Screen.width * 0.18f);
-		shareText.transform.position = new Vector2(shareButton.transform.position.x, (float)UnityEngine.Screen.height * 0.39f);
-		shareText.GetComponent<RectTransform>().sizeDelta = new Vector2((float)UnityEngine.Screen.width * 0.08f, (float)UnityEngine.Screen.height * 0.03f);
-		settingsButton.transform.position = new Vector2((float)UnityEngine.Screen.width * 0.8f, (float)UnityEngine.Screen.height * 0.1f);
-		settingsButton.GetComponent<RectTransform>().sizeDelta = new Vector2((float)UnityEngine.Screen.width * 0.18f, (float)UnityEngine.Screen.width * 0.18f);
-		rateButton.transform.position = new Vector2((float)UnityEngine.Screen.width * 0.5f, (float)UnityEngine.Screen.height * 0.1f);
-		rateButton.GetComponent<RectTransform>().sizeDelta = new Vector2((float)UnityEngine.Screen.width * 0.18f, (float)UnityEngine.Screen.width * 0.18f);
-		leaderboardButton.transform.position = new Vector2((float)UnityEngine.Screen.width * 0.2f, (float)UnityEngine.Screen.height * 0.1f);
-		leaderboardButton.GetComponent<RectTransform>().sizeDelta = new Vector2((float)UnityEngine.Screen.width * 0.18f, (float)UnityEngine.Screen.width * 0.18f);
-		leaderboardIcon.GetComponent<RectTransform>().sizeDelta = new Vector2((float)UnityEngine.Screen.width * 0.15f, (float)UnityEngine.Screen.width * 0.15f);
-		settingsIcon.GetComponent<RectTransform>().sizeDelta = new Vector2((float)UnityEngine.Screen.width * 0.15f, (float)UnityEngine.Screen.width * 0.15f);
-		rateIcon.GetComponent<RectTransform>().sizeDelta = new Vector2((float)UnityEngine.Screen.width * 0.15f, (float)UnityEngine.Screen.width * 0.15f);
-		playIcon.GetComponent<RectTransform>().sizeDelta = new Vector2((float)UnityEngine.Screen.width * 0.15f, (float)UnityEngine.Screen.width * 0.15f);
-		midCircle.transform.position = new Vector2((float)UnityEngine.Screen.width * 0.5f, (float)UnityEngine.Screen.height * 0.522f);
+		titleImage.transform.position = new Vector2(Screen.width * 0.5f, Screen.height * 0.85f);
+		titleImage.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width * 0.9f, Screen.width * 0.154f);
+		levelIncreaseButton.transform.position = new Vector2(Screen.width * 0.87f, Screen.height * 0.52f);
+		levelIncreaseButton.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width * 0.17f, Screen.width * 0.17f);
+		levelDecreaseButton.transform.position = new Vector2(Screen.width * 0.13f, Screen.height * 0.52f);
+		levelDecreaseButton.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width * 0.17f, Screen.width * 0.17f);
+		levelIncreaseIcon.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width * 0.17f, Screen.width * 0.17f);
+		levelDecreaseIcon.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width * 0.17f, Screen.width * 0.17f);
+		midCircle.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width * 0.516f, Screen.width * 0.516f);
+		menuHole.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width * 3, Screen.width * 3);
+		shareButton.transform.position = new Vector2(Screen.width * 0.5f, Screen.height * 0.35f);
+		shareButton.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width * 0.3f, Screen.width * 0.18f);
+		shareText.transform.position = new Vector2(shareButton.transform.position.x, Screen.height * 0.39f);
+		shareText.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width * 0.08f, Screen.height * 0.03f);
+		settingsButton.transform.position = new Vector2(Screen.width * 0.8f, Screen.height * 0.1f);
+		settingsButton.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width * 0.18f, Screen.width * 0.18f);
+		rateButton.transform.position = new Vector2(Screen.width * 0.5f, Screen.height * 0.1f);
+		rateButton.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width * 0.18f, Screen.width * 0.18f);
+		leaderboardButton.transform.position = new Vector2(Screen.width * 0.2f, Screen.height * 0.1f);
+		leaderboardButton.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width * 0.18f, Screen.width * 0.18f);
+		leaderboardIcon.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width * 0.15f, Screen.width * 0.15f);
+		settingsIcon.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width * 0.15f, Screen.width * 0.15f);
+		rateIcon.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width * 0.15f, Screen.width * 0.15f);
+		playIcon.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width * 0.15f, Screen.width * 0.15f);
+		midCircle.transform.position = new Vector2(Screen.width * 0.5f, Screen.height * 0.522f);
 		levelClicker.transform.localPosition = new Vector2(0f, 0f);
-		levelClicker.GetComponent<RectTransform>().sizeDelta = new Vector2((float)UnityEngine.Screen.width * 0.44f, (float)UnityEngine.Screen.width * 0.44f);
-		menuHole.transform.position = new Vector2((float)UnityEngine.Screen.width * 0.5f, (float)UnityEngine.Screen.height * 0.522f);
+		levelClicker.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width * 0.44f, Screen.width * 0.44f);
+		menuHole.transform.position = new Vector2(Screen.width * 0.5f, Screen.height * 0.522f);
 		star1.gameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(menuHole.GetComponent<RectTransform>().sizeDelta.y * 0.02f, menuHole.GetComponent<RectTransform>().sizeDelta.y * 0.02f);
 		star2.gameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(menuHole.GetComponent<RectTransform>().sizeDelta.y * 0.02f, menuHole.GetComponent<RectTransform>().sizeDelta.y * 0.02f);
 		star3.gameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(menuHole.GetComponent<RectTransform>().sizeDelta.y * 0.02f, menuHole.GetComponent<RectTransform>().sizeDelta.y * 0.02f);
-		star1.GetComponent<RectTransform>().anchoredPosition = new Vector2((0f - menuHole.GetComponent<RectTransform>().sizeDelta.x) * 0.025f, menuHole.GetComponent<RectTransform>().sizeDelta.y * 0.097f);
+		star1.GetComponent<RectTransform>().anchoredPosition = new Vector2(-menuHole.GetComponent<RectTransform>().sizeDelta.x * 0.025f, menuHole.GetComponent<RectTransform>().sizeDelta.y * 0.097f);
 		star2.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, menuHole.GetComponent<RectTransform>().sizeDelta.y * 0.101f);
 		star3.GetComponent<RectTransform>().anchoredPosition = new Vector2(menuHole.GetComponent<RectTransform>().sizeDelta.x * 0.025f, menuHole.GetComponent<RectTransform>().sizeDelta.y * 0.097f);
 		levelName.fontSize = FontScaler.GetScaledFontSize(20);
 		levelName.gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, menuHole.GetComponent<RectTransform>().sizeDelta.y * 0.125f);
-		levelName.GetComponent<RectTransform>().sizeDelta = new Vector2((float)UnityEngine.Screen.width * 0.45f, (float)UnityEngine.Screen.height * 0.15f);
-		playButton.transform.position = new Vector2((float)UnityEngine.Screen.width * 0.5f, (float)UnityEngine.Screen.height * 0.25f);
+		levelName.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width * 0.45f, Screen.height * 0.15f);
+		playButton.transform.position = new Vector2(Screen.width * 0.5f, Screen.height * 0.25f);
 		// The play button is 56 % of the width with a 0.34 height ratio. At 1080 px this gives
 		// 604.8 × 205.6.
-		float num3 = (float)UnityEngine.Screen.width * 0.56f;
-		float num4 = num3 * 0.34f;
-		playButton.GetComponent<RectTransform>().sizeDelta = new Vector2(num3, num4);
+		float playButtonWidth = Screen.width * 0.56f;
+		float playButtonHeight = playButtonWidth * 0.34f;
+		playButton.GetComponent<RectTransform>().sizeDelta = new Vector2(playButtonWidth, playButtonHeight);
 		if (GameConsts.editorMode)
 		{
-			base.gameObject.SetActive(value: false);
+			gameObject.SetActive(false);
 		}
 		homeCanvas.transform.position = new Vector2(0f, 0f);
 		homeScreenshot.transform.position = new Vector2(0f, 0f);
@@ -244,8 +244,8 @@ public class HomeScreen : MonoBehaviour
 		// otherwise overwrite it.
 		if (emptyHomeScreen == null && !GameConsts.editorMode)
 		{
-			photoRect = new Rect(0f, 0f, UnityEngine.Screen.width, UnityEngine.Screen.height);
-			StartCoroutine(TakeEmptyScreenShot(UnityEngine.Screen.width, UnityEngine.Screen.height));
+			photoRect = new Rect(0f, 0f, Screen.width, Screen.height);
+			StartCoroutine(TakeEmptyScreenShot(Screen.width, Screen.height));
 		}
 		settingsController = settingsScene.GetComponent<SettingsScreen>();
 		updateLocalTexts();
@@ -301,16 +301,16 @@ public class HomeScreen : MonoBehaviour
 		}
 		if (Input.GetMouseButtonUp(0) || (Input.touches.Length > 0 && Input.GetTouch(0).phase == TouchPhase.Ended))
 		{
-			Vector2 vector;
+			Vector2 tapPosition;
 			if (Input.touches.Length > 0)
 			{
-				vector = Input.GetTouch(0).position;
+				tapPosition = Input.GetTouch(0).position;
 			}
 			else
 			{
-				vector = Input.mousePosition;
+				tapPosition = Input.mousePosition;
 			}
-			if (vector.x > (float)UnityEngine.Screen.width * 0.8f && vector.y < (float)UnityEngine.Screen.height * 0.2f)
+			if (tapPosition.x > Screen.width * 0.8f && tapPosition.y < Screen.height * 0.2f)
 			{
 				startSettingsExitTransition();
 			}
@@ -330,7 +330,7 @@ public class HomeScreen : MonoBehaviour
 		}
 		GameController.Instance.thumbnailTaken = false;
 		GameController.Instance.lastRecordedLevel = GameController.Instance.currentLevel;
-		sharePanel.SetActive(value: false);
+		sharePanel.SetActive(false);
 		GameController.Instance.puzzleObj.transform.localScale = new Vector3(1f, 1f, 1f);
 		playedAGame = true;
 		GameController.Instance.preview = false;
@@ -351,15 +351,15 @@ public class HomeScreen : MonoBehaviour
 		levelChangeDelayCounter = 0f;
 		changingLevelVisual = false;
 		levelName.text = LocalizationManager.getLocalText(LocalSlugs.LEVEL, string.Empty) + " " + GameController.Instance.currentLevel;
-		int num = 0;
+		int stars = 0;
 		if (PlayerProfile.levelStars.ContainsKey(GameController.Instance.currentLevel))
 		{
-			num = PlayerProfile.levelStars[GameController.Instance.currentLevel];
+			stars = PlayerProfile.levelStars[GameController.Instance.currentLevel];
 		}
-		Debug.Log("levelStars check and stars are: " + num);
+		Debug.Log("levelStars check and stars are: " + stars);
 		// Earned stars are orange and unearned stars are grey. A count outside 0 to 3 leaves the
 		// previous colours in place.
-		switch (num)
+		switch (stars)
 		{
 		case 0:
 			star1.color = new Color32(130, 160, 161, 204);
@@ -397,8 +397,8 @@ public class HomeScreen : MonoBehaviour
 	/// </summary>
 	public void increaseLevel(bool forced = false)
 	{
-		bool flag = !forced && GameController.Instance.currentLevel < PlayerProfile.maxReachedLevel;
-		if ((!forced && flag) || (forced && GameController.Instance.currentLevel < maxLevel))
+		bool belowMaxReached = !forced && GameController.Instance.currentLevel < PlayerProfile.maxReachedLevel;
+		if ((!forced && belowMaxReached) || (forced && GameController.Instance.currentLevel < maxLevel))
 		{
 			gameStartable = false;
 			GameController.Instance.currentLevel++;
@@ -414,7 +414,7 @@ public class HomeScreen : MonoBehaviour
 		// label shown.
 		if (GameController.Instance.currentLevel == maxLevel)
 		{
-			moreToCome.gameObject.SetActive(value: true);
+			moreToCome.gameObject.SetActive(true);
 		}
 	}
 
@@ -461,7 +461,7 @@ public class HomeScreen : MonoBehaviour
 		// stepping down from maxLevel.
 		if (GameController.Instance.currentLevel == maxLevel - 1)
 		{
-			moreToCome.gameObject.SetActive(value: false);
+			moreToCome.gameObject.SetActive(false);
 		}
 	}
 
@@ -478,7 +478,7 @@ public class HomeScreen : MonoBehaviour
 			{
 				cameraInPos = false;
 				homeTransition = true;
-				PlaceScreenShot(UnityEngine.Screen.width, UnityEngine.Screen.height, "in");
+				PlaceScreenShot(Screen.width, Screen.height, "in");
 			}
 		}
 		else
@@ -519,8 +519,8 @@ public class HomeScreen : MonoBehaviour
 
 	public void startSettingsTransition()
 	{
-		settingsHole.SetActive(value: true);
-		PlaceScreenShot(UnityEngine.Screen.width, UnityEngine.Screen.height, "out");
+		settingsHole.SetActive(true);
+		PlaceScreenShot(Screen.width, Screen.height, "out");
 		settingsController.startTween();
 		iTween.MoveTo(homeButton, iTween.Hash("x", 0, "y", 0, "islocal", true, "time", 0.5));
 	}
@@ -532,13 +532,11 @@ public class HomeScreen : MonoBehaviour
 	/// </summary>
 	private void PlaceScreenShot(int resWidth, int resHeight, string type)
 	{
-		Sprite sprite = null;
-		float num = 1.83f;
-		sprite = emptyHomeScreen;
-		homeScreenshot.GetComponent<SpriteRenderer>().sprite = sprite;
+		float restingScale = 1.83f;
+		homeScreenshot.GetComponent<SpriteRenderer>().sprite = emptyHomeScreen;
 		if (type == "in")
 		{
-			GameController.Instance.puzzleObj.SetActive(value: true);
+			GameController.Instance.puzzleObj.SetActive(true);
 		}
 		// Computed once, from the first sprite assigned, so that the sprite's width equals
 		// GAME_SCREEN_WIDTH. Zero is used as the "not yet computed" marker.
@@ -546,17 +544,17 @@ public class HomeScreen : MonoBehaviour
 		{
 			screenshotDefaultScale = GameConsts.GAME_SCREEN_WIDTH / homeScreenshot.GetComponent<SpriteRenderer>().bounds.size.x;
 		}
-		homeScreenshot.transform.localScale = new Vector2(screenshotDefaultScale * num, screenshotDefaultScale * num);
+		homeScreenshot.transform.localScale = new Vector2(screenshotDefaultScale * restingScale, screenshotDefaultScale * restingScale);
 		homeScreenshot.transform.position = new Vector2(0f, -0.8f);
 		if (type == "out")
 		{
-			settingsScene.SetActive(value: true);
+			settingsScene.SetActive(true);
 			settingsTransition = true;
 			settingsShowedUp = false;
 			deactivateStuffForTransition();
-			Vector2 vector = new Vector2(GameConsts.GAME_SCREEN_WIDTH * 0.5f * 0.7f * num, (0f - GameConsts.GAME_SCREEN_HEIGHT) * 0.5f * 0.8f * num);
-			iTween.MoveTo(homeScreenshot, iTween.Hash("x", vector.x, "y", vector.y, "islocal", true, "onComplete", "zoomOutComplete", "delay", 0, "time", 0.6, "oncompletetarget", base.gameObject));
-			iTween.ScaleTo(homeScreenshot, new Vector3(0.3f * num, 0.3f * num, 1f), 0.6f);
+			Vector2 target = new Vector2(GameConsts.GAME_SCREEN_WIDTH * 0.5f * 0.7f * restingScale, -GameConsts.GAME_SCREEN_HEIGHT * 0.5f * 0.8f * restingScale);
+			iTween.MoveTo(homeScreenshot, iTween.Hash("x", target.x, "y", target.y, "islocal", true, "onComplete", "zoomOutComplete", "delay", 0, "time", 0.6, "oncompletetarget", gameObject));
+			iTween.ScaleTo(homeScreenshot, new Vector3(0.3f * restingScale, 0.3f * restingScale, 1f), 0.6f);
 			iTween.ScaleTo(settingsHole, new Vector3(3.6f, 3.6f, 1f), 0.6f);
 			// The puzzle is parented to the screenshot so it shrinks and moves along with it. Its
 			// local scale is divided by screenshotDefaultScale to cancel the parent's scale.
@@ -567,7 +565,7 @@ public class HomeScreen : MonoBehaviour
 		else if (type == "in")
 		{
 			deactivateStuffForTransition();
-			iTween.ScaleTo(homeScreenshot, iTween.Hash("x", screenshotDefaultScale * 15f, "y", screenshotDefaultScale * 15f, "time", 0.5, "easetype", "easeInQuad", "onComplete", "zoomInGameComplete", "oncompletetarget", base.gameObject));
+			iTween.ScaleTo(homeScreenshot, iTween.Hash("x", screenshotDefaultScale * 15f, "y", screenshotDefaultScale * 15f, "time", 0.5, "easetype", "easeInQuad", "onComplete", "zoomInGameComplete", "oncompletetarget", gameObject));
 		}
 	}
 
@@ -577,7 +575,7 @@ public class HomeScreen : MonoBehaviour
 		{
 			settingsTransition = true;
 			settingsShowedUp = false;
-			iTween.MoveTo(homeScreenshot, iTween.Hash("x", 0, "y", -0.8f, "islocal", true, "onComplete", "zoomInComplete", "delay", 0, "time", 0.5f, "oncompletetarget", base.gameObject));
+			iTween.MoveTo(homeScreenshot, iTween.Hash("x", 0, "y", -0.8f, "islocal", true, "onComplete", "zoomInComplete", "delay", 0, "time", 0.5f, "oncompletetarget", gameObject));
 			iTween.ScaleTo(homeScreenshot, new Vector3(screenshotDefaultScale * 1.83f, screenshotDefaultScale * 1.83f, 1f), 0.5f);
 			iTween.MoveTo(homeButton, iTween.Hash("x", 0, "y", -30f, "islocal", true, "time", 0.5));
 			iTween.ScaleTo(settingsHole, new Vector3(10f, 10f), 1f);
@@ -589,13 +587,13 @@ public class HomeScreen : MonoBehaviour
 	{
 		if (gameSceneShowedUp)
 		{
-			homeScreenshot.SetActive(value: true);
-			settingsHole.SetActive(value: false);
-			GameController.Instance.nextBallObject.SetActive(value: false);
+			homeScreenshot.SetActive(true);
+			settingsHole.SetActive(false);
+			GameController.Instance.nextBallObject.SetActive(false);
 			homeTransition = true;
 			// The zoomOutGameComplete callback re-enables the home UI and hands the camera back
 			// through cameraInPos.
-			iTween.ScaleTo(homeScreenshot, iTween.Hash("x", screenshotDefaultScale * 1.83f, "y", screenshotDefaultScale * 1.83f, "time", 0.5, "onComplete", "zoomOutGameComplete", "oncompletetarget", base.gameObject));
+			iTween.ScaleTo(homeScreenshot, iTween.Hash("x", screenshotDefaultScale * 1.83f, "y", screenshotDefaultScale * 1.83f, "time", 0.5, "onComplete", "zoomOutGameComplete", "oncompletetarget", gameObject));
 			GameController.Instance.puzzleObj.transform.localScale = new Vector3(0.9f, 0.9f, 1f);
 		}
 	}
@@ -614,7 +612,7 @@ public class HomeScreen : MonoBehaviour
 	{
 		activateStuffForTransition();
 		settingsTransition = false;
-		settingsScene.SetActive(value: false);
+		settingsScene.SetActive(false);
 		GameController.Instance.puzzleObj.transform.parent = GameController.Instance.transform;
 		GameController.Instance.puzzleObj.transform.localScale = new Vector3(1f, 1f, 1f);
 		changeLevelVisual();
@@ -624,10 +622,10 @@ public class HomeScreen : MonoBehaviour
 	{
 		homeTransition = false;
 		gameSceneShowedUp = true;
-		GameController.Instance.bg.SetActive(value: true);
-		GameController.Instance.nextBallObject.SetActive(value: true);
-		GameController.Instance.puzzleObj.SetActive(value: true);
-		homeScreenshot.SetActive(value: false);
+		GameController.Instance.bg.SetActive(true);
+		GameController.Instance.nextBallObject.SetActive(true);
+		GameController.Instance.puzzleObj.SetActive(true);
+		homeScreenshot.SetActive(false);
 		GameController.Instance.cameraInPos = true;
 		AdNetworkManager.Instance.cacheInterstitial();
 	}
@@ -646,7 +644,7 @@ public class HomeScreen : MonoBehaviour
 
 	public void shareClicked()
 	{
-		iTween.MoveTo(shareButton, iTween.Hash("y", (float)UnityEngine.Screen.height * 0.3f, "time", 1, "easetype", "easeInOutBack", "onComplete", "shareButtonOut", "oncompletetarget", base.gameObject));
+		iTween.MoveTo(shareButton, iTween.Hash("y", Screen.height * 0.3f, "time", 1, "easetype", "easeInOutBack", "onComplete", "shareButtonOut", "oncompletetarget", gameObject));
 		AnalyticsManager.Instance.trackShareGame();
 		StartCoroutine(showBottomWarning(LocalizationManager.getLocalText(LocalSlugs.PREPARING, string.Empty), 5f));
 	}
@@ -665,20 +663,20 @@ public class HomeScreen : MonoBehaviour
 	{
 		int width = Mathf.RoundToInt(midCircle.GetComponent<RectTransform>().sizeDelta.x);
 		int height = Mathf.RoundToInt(midCircle.GetComponent<RectTransform>().sizeDelta.y);
-		snapper = new Texture2D(width, width, TextureFormat.ARGB32, mipChain: false);
+		snapper = new Texture2D(width, width, TextureFormat.ARGB32, false);
 		yield return new WaitForEndOfFrame();
-		snapper.ReadPixels(new Rect(midCircle.transform.position.x - (float)(width / 2), midCircle.transform.position.y - (float)(height / 2), width, width), 0, 0);
+		snapper.ReadPixels(new Rect(midCircle.transform.position.x - width / 2, midCircle.transform.position.y - height / 2, width, width), 0, 0);
 		snapper.Apply();
 		snapper.filterMode = FilterMode.Trilinear;
 		snapper.anisoLevel = 16;
 		TextureScale.Bilinear(snapper, 386, 386);
 		yield return new WaitForEndOfFrame();
-		baseTexture = new Texture2D(1200, 618, TextureFormat.ARGB32, mipChain: false);
+		baseTexture = new Texture2D(1200, 618, TextureFormat.ARGB32, false);
 		// The template texture must be readable and exactly 1200 × 618. Otherwise the pixel array
 		// does not match the target block.
 		baseTexture.SetPixels(0, 0, 1200, 618, shareTemplate.GetComponent<SpriteRenderer>().sprite.texture.GetPixels());
 		baseTexture = compositeAlphaImage(baseTexture, snapper, 689, 30);
-		UnityEngine.Object.Destroy(snapper);
+		Destroy(snapper);
 		string levelString = GameController.Instance.currentLevel.ToString();
 		snapshotLevel = levelString;
 		if (levelString.Length == 1)
@@ -722,7 +720,7 @@ public class HomeScreen : MonoBehaviour
 		if (path == string.Empty)
 		{
 			byte[] bytes = baseTexture.EncodeToPNG();
-			UnityEngine.Object.Destroy(baseTexture);
+			Destroy(baseTexture);
 			path = System.IO.Path.Combine(Application.persistentDataPath, "colorMill" + levelString + ".png");
 			System.IO.File.WriteAllBytes(path, bytes);
 			// Gives the file write time to finish before the chooser opens.
@@ -756,7 +754,7 @@ public class HomeScreen : MonoBehaviour
 		currentActivity.Call("startActivity", jChooser);
 		if (!gif)
 		{
-			iTween.MoveTo(shareButton, iTween.Hash("y", (float)UnityEngine.Screen.height * 0.35f, "time", 1, "easetype", "bounce"));
+			iTween.MoveTo(shareButton, iTween.Hash("y", Screen.height * 0.35f, "time", 1, "easetype", "bounce"));
 			AnalyticsManager.Instance.trackShareGameDone();
 		}
 	}
@@ -768,23 +766,22 @@ public class HomeScreen : MonoBehaviour
 	/// </summary>
 	private Texture2D compositeAlphaImage(Texture2D baseImage, Texture2D compositeImage, int cx, int cy)
 	{
-		Texture2D texture2D = UnityEngine.Object.Instantiate(baseImage);
+		Texture2D result = Instantiate(baseImage);
 		for (int i = 0; i < compositeImage.height; i++)
 		{
 			for (int j = 0; j < compositeImage.width; j++)
 			{
-				Color pixel = compositeImage.GetPixel(j, i);
-				Color pixel2 = baseImage.GetPixel(cx + j, cy + i);
-				float num = pixel.a;
-				float r = (1f - num) * pixel2.r + num * pixel.r;
-				float g = (1f - num) * pixel2.g + num * pixel.g;
-				float b = (1f - num) * pixel2.b + num * pixel.b;
-				float a = 1f;
-				texture2D.SetPixel(cx + j, cy + i, new Color(r, g, b, a));
+				Color overlayPixel = compositeImage.GetPixel(j, i);
+				Color basePixel = baseImage.GetPixel(cx + j, cy + i);
+				float alpha = overlayPixel.a;
+				float r = (1f - alpha) * basePixel.r + alpha * overlayPixel.r;
+				float g = (1f - alpha) * basePixel.g + alpha * overlayPixel.g;
+				float b = (1f - alpha) * basePixel.b + alpha * overlayPixel.b;
+				result.SetPixel(cx + j, cy + i, new Color(r, g, b, 1f));
 			}
 		}
-		UnityEngine.Object.Destroy(baseImage);
-		return texture2D;
+		Destroy(baseImage);
+		return result;
 	}
 
 	public void shareDialog()
@@ -793,43 +790,43 @@ public class HomeScreen : MonoBehaviour
 
 	private void deactivateStuffForTransition()
 	{
-		homeScreenshot.SetActive(value: true);
-		GameController.Instance.nextBallObject.SetActive(value: false);
-		GameController.Instance.bg.SetActive(value: false);
-		menuHole.SetActive(value: false);
-		titleImage.SetActive(value: false);
-		levelIncreaseButton.SetActive(value: false);
-		levelDecreaseButton.SetActive(value: false);
+		homeScreenshot.SetActive(true);
+		GameController.Instance.nextBallObject.SetActive(false);
+		GameController.Instance.bg.SetActive(false);
+		menuHole.SetActive(false);
+		titleImage.SetActive(false);
+		levelIncreaseButton.SetActive(false);
+		levelDecreaseButton.SetActive(false);
 		levelName.enabled = false;
-		star1.gameObject.SetActive(value: false);
-		star2.gameObject.SetActive(value: false);
-		star3.gameObject.SetActive(value: false);
-		playButton.gameObject.SetActive(value: false);
-		midCircle.SetActive(value: false);
-		settingsButton.SetActive(value: false);
-		leaderboardButton.SetActive(value: false);
-		rateButton.SetActive(value: false);
+		star1.gameObject.SetActive(false);
+		star2.gameObject.SetActive(false);
+		star3.gameObject.SetActive(false);
+		playButton.gameObject.SetActive(false);
+		midCircle.SetActive(false);
+		settingsButton.SetActive(false);
+		leaderboardButton.SetActive(false);
+		rateButton.SetActive(false);
 	}
 
 	private void activateStuffForTransition()
 	{
-		GameController.Instance.bg.SetActive(value: true);
-		GameController.Instance.puzzleObj.SetActive(value: true);
-		menuHole.SetActive(value: true);
-		star1.gameObject.SetActive(value: true);
-		star2.gameObject.SetActive(value: true);
-		star3.gameObject.SetActive(value: true);
-		titleImage.SetActive(value: true);
-		levelIncreaseButton.SetActive(value: true);
-		levelDecreaseButton.SetActive(value: true);
+		GameController.Instance.bg.SetActive(true);
+		GameController.Instance.puzzleObj.SetActive(true);
+		menuHole.SetActive(true);
+		star1.gameObject.SetActive(true);
+		star2.gameObject.SetActive(true);
+		star3.gameObject.SetActive(true);
+		titleImage.SetActive(true);
+		levelIncreaseButton.SetActive(true);
+		levelDecreaseButton.SetActive(true);
 		levelName.enabled = true;
 		playButton.enabled = true;
-		midCircle.SetActive(value: true);
-		playButton.gameObject.SetActive(value: true);
-		settingsButton.SetActive(value: true);
-		leaderboardButton.SetActive(value: true);
-		rateButton.SetActive(value: true);
-		homeScreenshot.SetActive(value: false);
+		midCircle.SetActive(true);
+		playButton.gameObject.SetActive(true);
+		settingsButton.SetActive(true);
+		leaderboardButton.SetActive(true);
+		rateButton.SetActive(true);
+		homeScreenshot.SetActive(false);
 	}
 
 	/// <summary>
@@ -840,13 +837,13 @@ public class HomeScreen : MonoBehaviour
 	private IEnumerator TakeEmptyScreenShot(int resWidth, int resHeight)
 	{
 		levelName.enabled = false;
-		star1.gameObject.SetActive(value: false);
-		star2.gameObject.SetActive(value: false);
-		star3.gameObject.SetActive(value: false);
+		star1.gameObject.SetActive(false);
+		star2.gameObject.SetActive(false);
+		star3.gameObject.SetActive(false);
 		GameController.Instance.puzzleObj.transform.Translate(1000f, 0f, 0f);
 		Camera cam = homeCamera;
-		Texture2D image = new Texture2D(resWidth, resHeight, TextureFormat.RGB24, mipChain: false);
-		RenderTexture currentRT = new RenderTexture(UnityEngine.Screen.width, UnityEngine.Screen.height, 0, RenderTextureFormat.Default);
+		Texture2D image = new Texture2D(resWidth, resHeight, TextureFormat.RGB24, false);
+		RenderTexture currentRT = new RenderTexture(Screen.width, Screen.height, 0, RenderTextureFormat.Default);
 		cam.targetTexture = currentRT;
 		RenderTexture.active = currentRT;
 		cam.Render();
@@ -858,7 +855,7 @@ public class HomeScreen : MonoBehaviour
 		PlayerProfile.readMaxReachedLevel();
 		if (GameController.Instance.currentLevel == maxLevel)
 		{
-			moreToCome.gameObject.SetActive(value: true);
+			moreToCome.gameObject.SetActive(true);
 		}
 		changeLevelVisual();
 		image.Apply();
@@ -867,9 +864,9 @@ public class HomeScreen : MonoBehaviour
 		emptyHomeScreen = Sprite.Create(image, new Rect(0f, 0f, resWidth, resHeight), new Vector2(0.5f, 0.5f));
 		GameController.Instance.GetComponent<AudioSource>().Play();
 		levelName.enabled = true;
-		star1.gameObject.SetActive(value: true);
-		star2.gameObject.SetActive(value: true);
-		star3.gameObject.SetActive(value: true);
+		star1.gameObject.SetActive(true);
+		star2.gameObject.SetActive(true);
+		star3.gameObject.SetActive(true);
 	}
 
 	public void rateGame()
@@ -886,12 +883,12 @@ public class HomeScreen : MonoBehaviour
 	public IEnumerator showBottomWarning(string msg, float duration)
 	{
 		sharePanelText.text = msg;
-		sharePanel.transform.position = new Vector2((float)UnityEngine.Screen.width * 0.5f, (float)UnityEngine.Screen.height * 0f);
-		iTween.MoveFrom(sharePanel, iTween.Hash("y", (0f - (float)UnityEngine.Screen.height) * 0.7f));
-		sharePanel.SetActive(value: true);
+		sharePanel.transform.position = new Vector2(Screen.width * 0.5f, Screen.height * 0f);
+		iTween.MoveFrom(sharePanel, iTween.Hash("y", -Screen.height * 0.7f));
+		sharePanel.SetActive(true);
 		bottomWarningUp = true;
 		yield return new WaitForSeconds(duration);
-		iTween.MoveTo(sharePanel, iTween.Hash("y", (0f - (float)UnityEngine.Screen.height) * 0.2f, "time", 4));
+		iTween.MoveTo(sharePanel, iTween.Hash("y", -Screen.height * 0.2f, "time", 4));
 		bottomWarningUp = false;
 	}
 
