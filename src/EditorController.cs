@@ -34,31 +34,31 @@ public class EditorController : MonoBehaviour
     public int mapHeight;
 
 
-    [HeaderAttribute("ball popping frequency", order = 5)]
+    [Header("ball popping frequency", order = 5)]
     public float popFrequency = -1;
-    [HeaderAttribute("DYNAMICS OF THE LEVEL.", order = 1)]
-    [HeaderAttribute("speed change periods in seconds. ", order = 2)]
+    [Header("DYNAMICS OF THE LEVEL.", order = 1)]
+    [Header("speed change periods in seconds. ", order = 2)]
     [Space(5, order = 0)]
     [Space(15, order = 0)]
     public float[] speedChangeFrequencies;
-    [HeaderAttribute("list of speeds to assigned after every speed change. ", order = 3)]
+    [Header("list of speeds to assigned after every speed change. ", order = 3)]
     public float[] speeds;
-    [HeaderAttribute("direction change periods in seconds. ", order = 4)]
+    [Header("direction change periods in seconds. ", order = 4)]
     public float[] directionChangeFrequencies;
-    [HeaderAttribute("Starting rotation of whole puzzle", order = 6)]
+    [Header("Starting rotation of whole puzzle", order = 6)]
     public float startingRotation;
-    [HeaderAttribute("Starting direction of the puzzle", order = 7)]
+    [Header("Starting direction of the puzzle", order = 7)]
     public float startingDirection;
 
 
-    [HeaderAttribute("list of rotations to get snapped when the turn speed equals to 0. ", order = 8)]
+    [Header("list of rotations to get snapped when the turn speed equals to 0. ", order = 8)]
     public float[] rotationSnapList;
 
-    [HeaderAttribute("Number of moves given to player at the beggining of the level", order = 9)]
+    [Header("Number of moves given to player at the beggining of the level", order = 9)]
     public float ballsLeft = 30;
-    [HeaderAttribute("Min Number of balls left to win three stars", order = 9)]
+    [Header("Min Number of balls left to win three stars", order = 9)]
     public float threeStars = 30;
-    [HeaderAttribute("Min Number of balls left to win two stars", order = 9)]
+    [Header("Min Number of balls left to win two stars", order = 9)]
     public float twoStars = 30;
 
     [Space(100, order = 0)]
@@ -172,8 +172,8 @@ public class EditorController : MonoBehaviour
         Debug.Log(limits.GetComponent<SpriteRenderer>().bounds.size.x + " != " + Screen.width);
         // Scales the limits sprite by the ratio of 15.36 world units to its current rendered
         // width.
-        float manp = 15.360001f / limits.GetComponent<SpriteRenderer>().bounds.size.x;
-        limits.transform.localScale = new Vector2(manp, manp);
+        float limitsScale = 15.360001f / limits.GetComponent<SpriteRenderer>().bounds.size.x;
+        limits.transform.localScale = new Vector2(limitsScale, limitsScale);
 
         levelName = "Level " + currentLevel;
         currentColor = 1;
@@ -220,15 +220,11 @@ public class EditorController : MonoBehaviour
     void checkInput()
     {
 
-        Vector3 WorldPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+        Vector3 worldPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
         // Puts the cursor ball in front of the grid, at z = -20.
-        WorldPos.z = -20;
+        worldPos.z = -20;
 
-        currentBall.transform.position = WorldPos;
-
-
-        Vector3 test = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-        test.z = 20;
+        currentBall.transform.position = worldPos;
 
        
 
@@ -327,15 +323,15 @@ public class EditorController : MonoBehaviour
 
         StreamWriter sw;
         // The target folder must already exist, because CreateText does not create directories.
-        FileInfo t = new FileInfo(_FileLocation + "/Resources/Levels/" + gameAssetsFolderName + "level" + level + ".xml");
+        FileInfo levelFile = new FileInfo(_FileLocation + "/Resources/Levels/" + gameAssetsFolderName + "level" + level + ".xml");
         
-        if (!t.Exists)
-            sw = t.CreateText();
+        if (!levelFile.Exists)
+            sw = levelFile.CreateText();
         else
         {
             // Any existing file is deleted so that the new text fully replaces it.
-            t.Delete();
-            sw = t.CreateText();
+            levelFile.Delete();
+            sw = levelFile.CreateText();
         }
         string data = createLevelXML(level);
         sw.Write(data);
@@ -350,13 +346,11 @@ public class EditorController : MonoBehaviour
 
     public string createLevelXML(int _level)
     {
-        string XMLData;
-
         // levelName goes raw into a single-quoted attribute, so it must not contain an apostrophe,
         // '<' or '&'.
-        XMLData = "<level no='" + _level + "' name='" + levelName + "' >";
+        string XMLData = "<level no='" + _level + "' name='" + levelName + "' >";
 
-        List<EditorBall> balloonDataList = new List<EditorBall>();
+        List<EditorBall> exitBallList = new List<EditorBall>();
 
         XMLData += "\n\t<map>";
 
@@ -376,7 +370,7 @@ public class EditorController : MonoBehaviour
                     XMLData += map[j][i].ball.colorInt;
                     if (map[j][i].ball.isExitBall)
                     {
-                        balloonDataList.Add(map[j][i].ball);
+                        exitBallList.Add(map[j][i].ball);
                     }
                 }
                 else
@@ -392,9 +386,9 @@ public class EditorController : MonoBehaviour
 
         XMLData += "\n\t</map>";
         XMLData += "\n\t<exitBalls>";
-        for (int i = 0; i < balloonDataList.Count; i++)
+        for (int i = 0; i < exitBallList.Count; i++)
         {
-            XMLData += "\n\t\t<ball i='" + balloonDataList[i].I + "' j='" + balloonDataList[i].J + "' />";
+            XMLData += "\n\t\t<ball i='" + exitBallList[i].I + "' j='" + exitBallList[i].J + "' />";
         }
         XMLData += "\n\t</exitBalls>";
 
@@ -642,11 +636,11 @@ public class EditorController : MonoBehaviour
         if (rotationSnapsNode != null && rotationSnapsNode.InnerText != string.Empty)
         {
             string rotationSnapsText = rotationSnapsNode.InnerText;
-            string[] splStoppersText = rotationSnapsText.Split(',');
-            rotationSnapList = new float[splStoppersText.Length];
-            for (int i = 0; i < splStoppersText.Length; i++)
+            string[] splRotationSnapsText = rotationSnapsText.Split(',');
+            rotationSnapList = new float[splRotationSnapsText.Length];
+            for (int i = 0; i < splRotationSnapsText.Length; i++)
             {
-                rotationSnapList[i] = float.Parse(splStoppersText[i], CultureInfo.InvariantCulture);
+                rotationSnapList[i] = float.Parse(splRotationSnapsText[i], CultureInfo.InvariantCulture);
             }
         }
         else
@@ -686,13 +680,13 @@ public class EditorController : MonoBehaviour
         XmlNode ballsLeftNode = xmldoc.SelectSingleNode("/level/rules/ballsLeft");
         if (ballsLeftNode != null)
         {
-            ballsLeft = (float)Convert.ToInt16(ballsLeftNode.InnerText);
+            ballsLeft = Convert.ToInt16(ballsLeftNode.InnerText);
         }
 
         XmlNode threeStarsNode = xmldoc.SelectSingleNode("/level/rules/threeStars");
         if (threeStarsNode != null)
         {
-            threeStars = (float)Convert.ToInt16(threeStarsNode.InnerText);
+            threeStars = Convert.ToInt16(threeStarsNode.InnerText);
         }
         else
         {
@@ -701,7 +695,7 @@ public class EditorController : MonoBehaviour
         XmlNode twoStarsNode = xmldoc.SelectSingleNode("/level/rules/twoStars");
         if (twoStarsNode != null)
         {
-            twoStars = (float)Convert.ToInt16(twoStarsNode.InnerText);
+            twoStars = Convert.ToInt16(twoStarsNode.InnerText);
         }
         else
         {

@@ -175,8 +175,7 @@ public class Puzzle : MonoBehaviour
 	}
 
 	IEnumerator listenForPopBall() {
-		float waitTime = popFrequency;
-		yield return new WaitForSeconds(waitTime);
+		yield return new WaitForSeconds(popFrequency);
 
 		popNewBall ();
 	}
@@ -235,11 +234,11 @@ public class Puzzle : MonoBehaviour
 
 	public void searchForScores(Color c, int I, int J) {
 
-		Grid firstBall = map [I] [J];
+		Grid firstGrid = map [I] [J];
 		List<Grid> pocket = new List<Grid> ();
-		pocket.Add (firstBall);
+		pocket.Add (firstGrid);
 
-		searchAround (c, firstBall.I, firstBall.J, pocket);
+		searchAround (c, firstGrid.I, firstGrid.J, pocket);
 
 		bool pop = false;
 		if (pocket.Count > 2) {
@@ -261,15 +260,15 @@ public class Puzzle : MonoBehaviour
 	}
 
 	public void checkDepartedBalls() {
-		List<Ball> removableGrids = new List<Ball> ();
+		List<Ball> removableBalls = new List<Ball> ();
 
 		foreach (Ball ball in balls) {
 			if (!ball.hasAWayToKernel ()) {
-				removableGrids.Add (ball);
+				removableBalls.Add (ball);
 			}
 		}
 
-		foreach (Ball ball in removableGrids) {
+		foreach (Ball ball in removableBalls) {
 			ball.BOOM (true);
 			balls.Remove (ball);
 			map [ball.I] [ball.J].clean (false);
@@ -410,8 +409,7 @@ public class Puzzle : MonoBehaviour
 		directionChangeIndice = 0;
 		speedIndice = 0;
 
-		Quaternion q = new Quaternion(0, 0, 0, 0);
-		transform.localRotation = q;
+		transform.localRotation = new Quaternion(0, 0, 0, 0);
 
 		XmlNode mapNode = xmldoc.SelectSingleNode ("/level/map");
 		string mapString = mapNode.InnerText;
@@ -422,13 +420,13 @@ public class Puzzle : MonoBehaviour
 		mapString = mapString.Replace ("\n\t", string.Empty);
 
 		string[] splittedString = mapString.Split(new string[] { "|" }, StringSplitOptions.None);
-		List<string> parsedString = new List<string> (splittedString);
+		List<string> rows = new List<string> (splittedString);
 
 
 		List<Grid> exitBalls = new List<Grid> ();
 
-		XmlNode ballsNodeList = xmldoc.SelectSingleNode ("/level/exitBalls");
-		foreach (XmlNode node in ballsNodeList)
+		XmlNode exitBallsNode = xmldoc.SelectSingleNode ("/level/exitBalls");
+		foreach (XmlNode node in exitBallsNode)
 		{
 			int I = Convert.ToInt16(node.Attributes.GetNamedItem("i").Value);
 			int J = Convert.ToInt16(node.Attributes.GetNamedItem("j").Value);
@@ -437,7 +435,7 @@ public class Puzzle : MonoBehaviour
 		}
 			
 		int _j = 0;
-		foreach (string row in parsedString) {
+		foreach (string row in rows) {
 
 			if (_j == mapHeight)
 			{
@@ -457,7 +455,7 @@ public class Puzzle : MonoBehaviour
 						foreach (Grid grid in exitBalls) {
 							if (grid.I == _i && grid.J == _j) {
 								ball.isExitBall = true;
-								if (Ball.colorToInt(ball.color) < 5)
+								if (Ball.colorToInt(ball.color) < GameConsts.BALLSPRITE_BLACK)
 									GameController.Instance.exitBalls.Add (ball);
 
 								if (ball.border != null)
@@ -514,12 +512,12 @@ public class Puzzle : MonoBehaviour
 
 		XmlNode turnSnapsNode = xmldoc.SelectSingleNode ("/level/rules/rotationSnaps");
 		if (turnSnapsNode != null && turnSnapsNode.InnerText != string.Empty) {
-			string speedChangeString = turnSnapsNode.InnerText;
-			string[] speedChangeStringSplitted = speedChangeString.Split (new string[] { "," }, StringSplitOptions.None);
+			string rotationSnapsString = turnSnapsNode.InnerText;
+			string[] rotationSnapsSplitted = rotationSnapsString.Split (new string[] { "," }, StringSplitOptions.None);
 
-			this.rotationSnapList = new float[speedChangeStringSplitted.Length];
-			for (int i = 0; i < speedChangeStringSplitted.Length; i++) {
-				this.rotationSnapList [i] = float.Parse(speedChangeStringSplitted [i], CultureInfo.InvariantCulture);
+			this.rotationSnapList = new float[rotationSnapsSplitted.Length];
+			for (int i = 0; i < rotationSnapsSplitted.Length; i++) {
+				this.rotationSnapList [i] = float.Parse(rotationSnapsSplitted [i], CultureInfo.InvariantCulture);
 			}
 		} else {
 			this.rotationSnapList = new float[0];
@@ -543,12 +541,12 @@ public class Puzzle : MonoBehaviour
 
 		XmlNode directionChangeFrequencyNode = xmldoc.SelectSingleNode ("/level/rules/directionChangeFrequencies");
 		if (directionChangeFrequencyNode != null && directionChangeFrequencyNode.InnerText != string.Empty) {
-			string speedChangeString = directionChangeFrequencyNode.InnerText;
-			string[] speedChangeStringSplitted = speedChangeString.Split (new string[] { "," }, StringSplitOptions.None);
+			string directionChangeString = directionChangeFrequencyNode.InnerText;
+			string[] directionChangeSplitted = directionChangeString.Split (new string[] { "," }, StringSplitOptions.None);
 
-			this.directionChangeFrequencies = new float[speedChangeStringSplitted.Length];
-			for (int i = 0; i < speedChangeStringSplitted.Length; i++) {
-				this.directionChangeFrequencies [i] = float.Parse(speedChangeStringSplitted [i], CultureInfo.InvariantCulture);
+			this.directionChangeFrequencies = new float[directionChangeSplitted.Length];
+			for (int i = 0; i < directionChangeSplitted.Length; i++) {
+				this.directionChangeFrequencies [i] = float.Parse(directionChangeSplitted [i], CultureInfo.InvariantCulture);
 			}
 
 			awaitingDirectionInvoke = true;
@@ -630,10 +628,10 @@ public class Puzzle : MonoBehaviour
 	public Grid findEmptyGridWithNeighbors() {
 		Grid grid = null;
 
-		int z_i = 0;
+		int attempts = 0;
 		while (grid == null) {
-			z_i++;
-			if (z_i > 1000)
+			attempts++;
+			if (attempts > 1000)
 				return null;
 			
 			grid = map [UnityEngine.Random.Range (0, mapWidth)] [UnityEngine.Random.Range (0, mapHeight)];
