@@ -53,8 +53,8 @@ public class Ball : MonoBehaviour
 
 		border = null;
         // colorToInt is 1-based while the sprite array is 0-based.
-        int ballColor = colorToInt(color)-1;
-        GetComponent<SpriteRenderer>().sprite = GameController.Instance.ballSprites[ballColor];
+        int spriteIndex = colorToInt(color)-1;
+        GetComponent<SpriteRenderer>().sprite = GameController.Instance.ballSprites[spriteIndex];
 
 		if(!popper)
 		{
@@ -79,7 +79,7 @@ public class Ball : MonoBehaviour
             int ballColor = colorToInt(color);
 
 
-            if(ballColor < 5 )
+            if(ballColor < GameConsts.BALLSPRITE_BLACK)
             {
                 // Exit balls with colour codes 1-4 take a kernel sprite from a block of ten per
                 // colour, offset by kernelType. With kernelType 5 and red coded 2 that is index
@@ -132,8 +132,7 @@ public class Ball : MonoBehaviour
 
         if(userPut != null && !popBall)
         {
-            Vector3 newLocalPos = userPut.lastPos;
-            Vector3 localPos = GameController.Instance.puzzleObj.transform.InverseTransformPoint(newLocalPos);
+            Vector3 localPos = GameController.Instance.puzzleObj.transform.InverseTransformPoint(userPut.lastPos);
             obj.transform.localPosition = new Vector3(localPos.x, localPos.y, 0);
 
             // Manual lerping drives the position instead of the tween, so tweeningIn is cleared.
@@ -329,7 +328,7 @@ public class Ball : MonoBehaviour
         int rndInt = seed;
         if(seed == -1)
         {
-            rndInt = UnityEngine.Random.Range(1, GameController.Instance.puzzle.maxColorsToPop+1);
+            rndInt = Random.Range(1, GameController.Instance.puzzle.maxColorsToPop+1);
         }
 
         if(rndInt == GameConsts.BALLSPRITE_BLUE){
@@ -351,15 +350,15 @@ public class Ball : MonoBehaviour
         int rndInt = seed;
         if(seed == -1)
         {
-            rndInt = UnityEngine.Random.Range(1, GameController.Instance.puzzle.maxColorsToPop+1);
+            rndInt = Random.Range(1, GameController.Instance.puzzle.maxColorsToPop+1);
         }
 
-        int c = 1000;
+        int attemptsLeft = 1000;
         while(! p.colorsLeft.ContainsKey(rndInt) || p.colorsLeft[rndInt]==0 )
         {
             rndInt = colorToInt (getRandomBallColor(-1));
-            c--;
-            if(c==0)
+            attemptsLeft--;
+            if(attemptsLeft==0)
             {
                 break;
             }
@@ -480,20 +479,20 @@ public class Ball : MonoBehaviour
         float scaleX = obj.transform.localScale.x;
         float scaleY = obj.transform.localScale.y;
 
-        Color cc = obj.GetComponent<Renderer>().material.color;
-        cc.a += 0.1f;
+        Color materialColor = obj.GetComponent<Renderer>().material.color;
+        materialColor.a += 0.1f;
 
-        if(cc.a < 0.9f)
+        if(materialColor.a < 0.9f)
         {
-            scaleX = 1/cc.a;
-            scaleY = 1/cc.a;
+            scaleX = 1/materialColor.a;
+            scaleY = 1/materialColor.a;
         }else
         {
             scaleX = 1;
             scaleY = 1.2f;
         }
 
-        obj.GetComponent<Renderer>().material.color = cc;
+        obj.GetComponent<Renderer>().material.color = materialColor;
         
         obj.transform.localScale = new Vector3(scaleX,scaleY,obj.transform.localScale.z);
     }

@@ -31,19 +31,19 @@ public class EditorBall : MonoBehaviour
         this.color = _color;
         I = _i;
         J = _j;
-        obj = transform.gameObject;
+        obj = gameObject;
         obj.transform.parent = puzzleObj.transform;
         this.isExitBall = false;
 
         // colorToInt returns 1-based sprite numbers, so subtracting 1 gives the ballSprites index;
         // an unmatched colour yields 9, which becomes 8 here and is redirected to the black sprite
         // instead of indexing past the known colours.
-        int _colorInt = colorToInt(this.color)-1;
-        if (_colorInt == 8){
-            _colorInt = GameConsts.BALLSPRITE_BLACK - 1;
+        int spriteIndex = colorToInt(this.color)-1;
+        if (spriteIndex == 8){
+            spriteIndex = GameConsts.BALLSPRITE_BLACK - 1;
         }
-        GetComponent<SpriteRenderer>().sprite = EditorController.Instance.ballSprites[_colorInt];
-        posText.text = (I).ToString() + "," + (J).ToString();
+        GetComponent<SpriteRenderer>().sprite = EditorController.Instance.ballSprites[spriteIndex];
+        posText.text = I.ToString() + "," + J.ToString();
     }
 
     /// <summary>
@@ -76,13 +76,13 @@ public class EditorBall : MonoBehaviour
         this.J = _j;
         // Hex rows are offset by half a step per row: with step width 1, cell (2,3) sits at startX
         // + 2 + 1.5 and startY - 3 * step height.
-        Vector2 _pos = new Vector3(EditorController.Instance.startX + this.I * GameConsts.BALL_STEPWIDTH + this.J * 0.5f * GameConsts.BALL_STEPWIDTH, EditorController.Instance.startY - this.J * GameConsts.BALL_STEPHEIGHT,0);
+        Vector2 cellPos = new Vector3(EditorController.Instance.startX + this.I * GameConsts.BALL_STEPWIDTH + this.J * 0.5f * GameConsts.BALL_STEPWIDTH, EditorController.Instance.startY - this.J * GameConsts.BALL_STEPHEIGHT,0);
 
-        this.obj.transform.position = _pos;
+        this.obj.transform.position = cellPos;
         if (this.isExitBall){
             // z = -3 places the border in front of its parent plane; sortingOrder -1 still draws
             // it behind the ball sprite.
-            this.border.transform.localPosition = new Vector3(_pos.x,_pos.y,-3f);
+            this.border.transform.localPosition = new Vector3(cellPos.x,cellPos.y,-3f);
         }
         // Registering in the map is what getEmptyNeighbours uses to treat the cell as occupied.
         EditorController.Instance.map[_i][_j].ball = this;
@@ -91,7 +91,7 @@ public class EditorBall : MonoBehaviour
     }
     public void SetColorInt(int _colorInt){
         this.colorInt = _colorInt;
-        if (_colorInt == 5){
+        if (_colorInt == GameConsts.BALLSPRITE_PINK){
             Color myColor = new Color();
             ColorUtility.TryParseHtmlString("#9F8B8BFF", out myColor);
             posText.color =  myColor;
@@ -137,7 +137,7 @@ public class EditorBall : MonoBehaviour
             this.colorInt = EditorController.Instance.currentColor;
             // Colour 5 clears the cell (hide also zeroes colorInt) and greys the label, matching
             // the empty-cell styling in clean and SetColorInt.
-            if (this.colorInt == 5){
+            if (this.colorInt == GameConsts.BALLSPRITE_PINK){
                 hide();
                 Color myColor = new Color();
                 ColorUtility.TryParseHtmlString("#9F8B8BFF", out myColor);
@@ -210,26 +210,26 @@ public class EditorBall : MonoBehaviour
 	}
 
     public List<EditorGrid> getEmptyNeighbours(){
-        EditorController leda = EditorController.Instance;
-        List<EditorGrid> _cellsList = new List<EditorGrid>();
+        EditorController editor = EditorController.Instance;
+        List<EditorGrid> emptyNeighbours = new List<EditorGrid>();
         // Six hex neighbour offsets plus {0,0}, so the cell itself is included when its map slot
         // has no ball.
-        int[,] pos = new int[,]{{0,-1} , {-1,1} ,{-1,0} ,{1,0} ,{0,1} ,{1,-1} ,{0,0}};
+        int[,] delta = new int[,]{{0,-1} , {-1,1} ,{-1,0} ,{1,0} ,{0,1} ,{1,-1} ,{0,0}};
 
-        for (int i = 0; i < pos.GetLength(0); i++){
+        for (int i = 0; i < delta.GetLength(0); i++){
 
-            int x = pos[i, 0];
-            int y = pos[i, 1];
+            int di = delta[i, 0];
+            int dj = delta[i, 1];
             // Offsets falling outside mapWidth by mapHeight are skipped rather than wrapped.
-            if (J + y < leda.mapHeight && I + x >= 0 &&   J + y >= 0 && I + x < leda.mapWidth){
-                if (leda.map[I+x][J+y].ball == null){
-                    _cellsList.Add(leda.map[I+x][J+y]);    
+            if (J + dj < editor.mapHeight && I + di >= 0 &&   J + dj >= 0 && I + di < editor.mapWidth){
+                if (editor.map[I+di][J+dj].ball == null){
+                    emptyNeighbours.Add(editor.map[I+di][J+dj]);    
                 }
                 
             }
 
         }
-        return _cellsList;
+        return emptyNeighbours;
 
 
 

@@ -56,17 +56,17 @@ public class EditorGrid
 
         for (int k = 0; k < around.GetLength(0); k++)
         {
-            int i = around[k, 0];
-            int j = around[k, 1];
+            int di = around[k, 0];
+            int dj = around[k, 1];
 
             // Offsets that fall outside the map are skipped. The map is indexed as map[I][J].
-            if ((J + j >= puzzle.mapHeight) || (I + i < 0) || (J + j < 0) || (I + i >= puzzle.mapWidth))
+            if ((J + dj >= puzzle.mapHeight) || (I + di < 0) || (J + dj < 0) || (I + di >= puzzle.mapWidth))
 				continue;
 
 			// Only cells that hold a ball are returned.
-			if (puzzle.map[I + i][J + j].ball != null)
+			if (puzzle.map[I + di][J + dj].ball != null)
             {
-                neighbours.Add(puzzle.map[I + i][J + j]);
+                neighbours.Add(puzzle.map[I + di][J + dj]);
             }
 		}
 

@@ -34,14 +34,14 @@ public class Grid
         {
             if(!GameController.Instance.gameOver)
             {
-                int col = Ball.colorToInt(ball.color);
+                int colorCode = Ball.colorToInt(ball.color);
 
-                GameController.Instance.puzzle.increaseColorCount(col, -1);
+                GameController.Instance.puzzle.increaseColorCount(colorCode, -1);
 
-                // Count >= col guards the dictionary lookup against colour codes past its size
+                // Count >= colorCode guards the dictionary lookup against colour codes past its size
                 // before indexing.
-                if(GameController.Instance.puzzle.balls.Count > 0 && GameController.Instance.puzzle.colorsLeft.Count >= col 
-                    && GameController.Instance.puzzle.colorsLeft[col] == 0)
+                if(GameController.Instance.puzzle.balls.Count > 0 && GameController.Instance.puzzle.colorsLeft.Count >= colorCode 
+                    && GameController.Instance.puzzle.colorsLeft[colorCode] == 0)
                 {
                     GameController.Instance.thrower.getNextColor(true);
                 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Xml.Serialization;
 using System.Collections.Generic;
 using Mew.Localization;
 
@@ -69,13 +68,13 @@ public class ThrowBall : MonoBehaviour
         // advances so the shot is still cleaned up.
         if(!GameController.Instance.preview && ! GameController.Instance.gameOver)
         {
-            Grid pos = checkCollision();
+            Grid hitCell = checkCollision();
 
             //if ball hits something immediately
             //give ball where to add itself and who to add.
-            if(pos != null)
+            if(hitCell != null)
             {
-                puzzle.addBallOn(pos.I, pos.J, color, this);
+                puzzle.addBallOn(hitCell.I, hitCell.J, color, this);
                 // Any hit, even one that ends the game, resets the miss streak.
                 GameController.Instance.consecutiveMisses = 0;
                 // The shot returns to the pool right away; addBallOn has already been given this
@@ -83,7 +82,7 @@ public class ThrowBall : MonoBehaviour
                 dispose();
 
                 // Landing on a dull cell fails the level after the ball is placed.
-                if(pos.dull) 
+                if(hitCell.dull) 
                 {
                     GameController.Instance.gameOver = true;
                     GameController.Instance.failed = true; 
@@ -97,7 +96,7 @@ public class ThrowBall : MonoBehaviour
         // so an older shot only goes back to the pool and does not add misses or end the level.
         if(lifeTime > 1.7f && GameController.Instance.lastThrownBall != this)
             ObjectPool.Instance.killObject(gameObject);
-        if(lifeTime > 1.7f && gameObject.activeSelf == true && GameController.Instance.lastThrownBall == this)
+        if(lifeTime > 1.7f && gameObject.activeSelf && GameController.Instance.lastThrownBall == this)
         {
             checkConsecutiveMisses();
             lifeTime = 0;
@@ -127,7 +126,7 @@ public class ThrowBall : MonoBehaviour
             string text = string.Empty;
 
             // The upper bound is exclusive, so rnd is 0 to 4 and every value has a case.
-            int rnd = UnityEngine.Random.Range(0,5);
+            int rnd = Random.Range(0,5);
 
             switch(rnd)
             {
@@ -167,18 +166,18 @@ public class ThrowBall : MonoBehaviour
     public Grid checkCollision ()
     {   
     	// get position of ball
-		Vector3 VAPos = obj.transform.position;
+		Vector3 worldPos = obj.transform.position;
 
 		// advance a bit (~two frames) on ball's way and make a nice guess.
-	    VAPos.y += speed/20;
+	    worldPos.y += speed/20;
 
         // find world position then global position on puzzle
-        Vector3 VBPos = GameController.Instance.puzzleObj.transform.InverseTransformPoint(VAPos);
+        Vector3 localPos = GameController.Instance.puzzleObj.transform.InverseTransformPoint(worldPos);
 
         // delta x on puzzle
-        float deltaX = VBPos.x - puzzle.startX;
+        float deltaX = localPos.x - puzzle.startX;
         // delta y on puzzle
-        float deltaY = puzzle.startY - VBPos.y;
+        float deltaY = puzzle.startY - localPos.y;
 
         // find appropriate height index to look at
         int j = Mathf.RoundToInt(deltaY / GameConsts.BALL_STEPHEIGHT);
@@ -189,22 +188,20 @@ public class ThrowBall : MonoBehaviour
         // find appropriate width index to look at
         int i = Mathf.RoundToInt((deltaX - shift) / GameConsts.BALL_STEPWIDTH);
 
-        Grid newPosition = null;
-
         // if wide or high
         if(j >= puzzle.mapHeight ||  i < 0 || j < 0 || i >= puzzle.mapWidth){
 
             //create a fake grid
-            newPosition = new Grid(i,j, GameController.Instance.puzzle);
+            Grid fakeGrid = new Grid(i,j, GameController.Instance.puzzle);
 
             //look for balls around fake grid
-            List<Grid> grids = newPosition.getNeighbours(2);
+            List<Grid> grids = fakeGrid.getNeighbours(2);
 
             if(grids.Count > 0)
             {
                 foreach(Grid grid in grids) {
                     //calculate distance between ball and the ball around fake grid
-                    float dist = Mathf.Sqrt(Mathf.Pow(grid.Y - VBPos.y, 2) + Mathf.Pow(grid.X - VBPos.x, 2));
+                    float dist = Mathf.Sqrt(Mathf.Pow(grid.Y - localPos.y, 2) + Mathf.Pow(grid.X - localPos.x, 2));
                     // Distance is in puzzle-local units, so 40 is compared against local
                     // coordinates.
                     if(dist < 40) 
@@ -237,7 +234,7 @@ public class ThrowBall : MonoBehaviour
         //Check collision
         foreach(Grid grid in nearestGrids) {
             //calculate distances between ball and all neighbours
-            float dist = Mathf.Sqrt(Mathf.Pow(VAPos.y - grid.ball.obj.transform.position.y, 2) + Mathf.Pow(VAPos.x - grid.ball.obj.transform.position.x, 2));
+            float dist = Mathf.Sqrt(Mathf.Pow(worldPos.y - grid.ball.obj.transform.position.y, 2) + Mathf.Pow(worldPos.x - grid.ball.obj.transform.position.x, 2));
             if(dist < distance) {
                 distance = dist;
                 nearestBall = grid.ball;
@@ -247,10 +244,6 @@ public class ThrowBall : MonoBehaviour
         //if there is a collision
         if(distance < 11/GameConsts.STEP_DIFFERENCE) {
 
-            // find nearest's grid number
-            int i2 = nearestBall.I;
-            int j2 = nearestBall.J;
-
             List<Grid> emptyGrids = nearestBall.getEmptyNeighbours();
 
             // If no empty neighbour exists, null is returned even though a ball was hit.
@@ -259,7 +252,7 @@ public class ThrowBall : MonoBehaviour
 
             //find basic nearest empty ones
             foreach(Grid grid in emptyGrids){
-                float dist = Mathf.Sqrt(Mathf.Pow(grid.Y - VBPos.y, 2) + Mathf.Pow(grid.X - VBPos.x, 2));
+                float dist = Mathf.Sqrt(Mathf.Pow(grid.Y - localPos.y, 2) + Mathf.Pow(grid.X - localPos.x, 2));
                 if(dist < distance) {
                     distance = dist;
                     nearestGrid = grid;

@@ -41,15 +41,15 @@ public class Thrower : MonoBehaviour
         incomingColor = Ball.getRandomBallColor();
         // A cap of 1000 redraws so the loop ends even when no colour remains; the last random
         // colour is then kept.
-        int c = 1000;
+        int attemptsLeft = 1000;
         bool avoidRepeat = false;
         Puzzle p = GameController.Instance.puzzle;
 
         while(!p.colorsLeft.ContainsKey(Ball.colorToInt(incomingColor)) || p.colorsLeft[Ball.colorToInt(incomingColor)] == 0)
         {
             incomingColor = Ball.getRandomBallColor();
-            c--;
-            if(c==0)
+            attemptsLeft--;
+            if(attemptsLeft==0)
             {
                 break;
             }
@@ -72,17 +72,17 @@ public class Thrower : MonoBehaviour
 
         if(avoidRepeat)
         {
-            Color incColor = incomingColor;
-            c = 1000;
+            Color repeatedColor = incomingColor;
+            attemptsLeft = 1000;
             while(!p.colorsLeft.ContainsKey(Ball.colorToInt(incomingColor)) || p.colorsLeft[Ball.colorToInt(incomingColor)] == 0 || nextColor == incomingColor)
             {
                 incomingColor = Ball.getRandomBallColor();
-                c--;
-                if(c==0)
+                attemptsLeft--;
+                if(attemptsLeft==0)
                 {
                     // If no different colour exists, the repeat is kept rather than a colour that
                     // is gone from the board.
-                    incomingColor = incColor;
+                    incomingColor = repeatedColor;
                     break;
                 }
             }
@@ -90,12 +90,12 @@ public class Thrower : MonoBehaviour
 
         if(changeCurrent)
         {
-            c = 1000;
+            attemptsLeft = 1000;
             while(!p.colorsLeft.ContainsKey(Ball.colorToInt(nextColor)) || p.colorsLeft[Ball.colorToInt(nextColor)] == 0)
             {
                 nextColor = Ball.getRandomBallColor();
-                c--;
-                if(c==0)
+                attemptsLeft--;
+                if(attemptsLeft==0)
                 {
                     break;
                 }
@@ -103,14 +103,14 @@ public class Thrower : MonoBehaviour
         }
 
 
-        int ballColor = Ball.colorToInt(nextColor)-1;
-        if(ballColor == 8)
+        int spriteIndex = Ball.colorToInt(nextColor)-1;
+        if(spriteIndex == 8)
         {
             // The 8-to-5 remap mirrors ThrowBall, which uses BALLSPRITE_BLACK for the same case.
-            ballColor = 5;
+            spriteIndex = GameConsts.BALLSPRITE_BLACK;
         }
 
-        GetComponent<SpriteRenderer>().sprite = GameController.Instance.ballSprites[ballColor];
+        GetComponent<SpriteRenderer>().sprite = GameController.Instance.ballSprites[spriteIndex];
 
         return returnColor;
     }
