@@ -2,11 +2,6 @@ using UnityEngine;
 
 public class CynevoSceneUtil : MonoBehaviour {
 
-	
-    public CynevoSceneUtil()
-	{
-	}
-
 	/// <summary>
 	/// Sets the layer on obj and every descendant, depth first. A null obj does nothing.
 	/// </summary>

@@ -9,8 +9,6 @@ public class FontScaler
         // Scales with screen height: base 50 on a 960-pixel-tall screen gives 100.
         float fontRatio = Screen.height / uiBaseScreenHeight;
 
-        int scaledFontSize = Mathf.RoundToInt(baseFontSize * fontRatio);
-
-        return scaledFontSize;
+        return Mathf.RoundToInt(baseFontSize * fontRatio);
     }
 }

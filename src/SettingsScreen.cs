@@ -260,9 +260,9 @@ public class SettingsScreen : MonoBehaviour
 			openLangSelect ();
 		}
 
-		iTween.MoveTo (languageButton.gameObject, iTween.Hash ("x", languageButton.transform.position.x - Screen.width, "y", languageButton.transform.position.y + Screen.height, "islocal", true, 
+		iTween.MoveTo (languageButton, iTween.Hash ("x", languageButton.transform.position.x - Screen.width, "y", languageButton.transform.position.y + Screen.height, "islocal", true, 
 			"delay", 0, "time", 0.5));
-		iTween.ScaleTo (languageButton.gameObject, new Vector3 (1f, 1f, 1), 0.5f);
+		iTween.ScaleTo (languageButton, new Vector3 (1f, 1f, 1), 0.5f);
 
 		iTween.MoveTo (cynevoText.gameObject, iTween.Hash ("x", cynevoButton.transform.position.x - Screen.width, "y", cynevoButton.transform.position.y + Screen.height, "islocal", true, 
 			"delay", 0, "time", 0.5));
@@ -360,7 +360,7 @@ public class SettingsScreen : MonoBehaviour
 		}
 		// The old sprite name is read before the flag is replaced, because it becomes the slot's
 		// new slug.
-		string temp = flag.GetComponent<Image> ().sprite.name;
+		string previousSlug = flag.GetComponent<Image> ().sprite.name;
 		flag.GetComponent<Image> ().sprite = getLangSprite (langArray [id]);
 		// The language is set before the texts are refreshed, so every screen redraws in the new
 		// language.
@@ -370,8 +370,8 @@ public class SettingsScreen : MonoBehaviour
 		updateLocalTexts();
 		GameController.Instance.updateLocalTexts ();
 		GameController.Instance.homeScreen.updateLocalTexts();
-		langArray [id] = temp;
-		languageObjects [id].transform.Find ("Flag").gameObject.GetComponent<Image> ().sprite = getLangSprite (temp);
+		langArray [id] = previousSlug;
+		languageObjects [id].transform.Find ("Flag").gameObject.GetComponent<Image> ().sprite = getLangSprite (previousSlug);
 
 		openLangSelect ();
 	}

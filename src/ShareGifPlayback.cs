@@ -1,10 +1,10 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 public class ShareGifPlayback : MonoBehaviour
 {
     private Moments.Recorder gifRecorder;
-    private UnityEngine.UI.RawImage image;
+    private RawImage image;
     private RenderTexture[] gifTextures;
     private int fps;
     public Camera gameCam;
@@ -14,7 +14,7 @@ public class ShareGifPlayback : MonoBehaviour
 
     private void Start()
     {
-        image = GetComponent<UnityEngine.UI.RawImage>();
+        image = GetComponent<RawImage>();
         gifRecorder = gameCam.GetComponent<Moments.Recorder>();
     }
 

@@ -1,9 +1,11 @@
+using UnityEngine;
+
 namespace Moments
 {
     /// <summary>
     /// Marks a serialized field with a lower bound, stored in min.
     /// </summary>
-    public sealed class MinAttribute : UnityEngine.PropertyAttribute
+    public sealed class MinAttribute : PropertyAttribute
     {
         public readonly float min;
 

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Application, SceneManager, Resources, PlayerPrefs, Debug,
+// Stand-in for the Unity engine (UnityEngine): Application, Resources, PlayerPrefs, Debug,
 // Caching, the Android bridge (AndroidJavaObject), Analytics and Social; they print what they are given.
 using System;
 using System.Collections.Generic;
@@ -266,14 +266,6 @@ namespace UnityEngine.SocialPlatforms
 		bool authenticated { get; }
 		string userName { get; }
 		string id { get; }
-	}
-}
-
-namespace UnityEngine.SceneManagement
-{
-	public static class SceneManager
-	{
-		public static void LoadScene(string sceneName) => Application.LoadLevel(sceneName);
 	}
 }
 
