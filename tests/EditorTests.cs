@@ -9,7 +9,7 @@ public class EditorTests
 {
     static EditorBall Cell(int i, int j) => EditorController.Instance.map[i][j].ball;
 
-    [Fact] // job 12
+    [Fact]
     public void Editor_PicksColours_Paints_MarksExit_SavesAndLoadsBack()
     {
         using var p = new Play();
@@ -56,7 +56,7 @@ public class EditorTests
         Assert.False(ed.unsavedChanges);
     }
 
-    [Fact] // job 12's workspace rules: temp saves, and the production folder the game reads
+    [Fact] // workspace temp saves, and the production folder the game reads
     public void Editor_TempSaveGoesToTempLevels_ProductionSavePlaysInTheGame()
     {
         using var p = new Play();

@@ -11,7 +11,7 @@ public class GameTests
 {
     const string Tap = "tap 540 300";
 
-    [Fact] // job 4
+    [Fact]
     public void Tap_ShootsUp_CountDrops_ThreeBluesPop()
     {
         using var p = new Play();
@@ -28,7 +28,7 @@ public class GameTests
         Assert.True(Gc.gameOver && !Gc.failed);
     }
 
-    [Fact] // job 4's rules: Puzzle.searchForScores, checkDepartedBalls, Thrower.getNextColor
+    [Fact] // Puzzle.searchForScores, checkDepartedBalls, Thrower.getNextColor
     public void Shot_TwoDontPop_ThreePop_CutOffBallsDrop_ThrowerOffersOnlyColoursLeft()
     {
         using var p = new Play();
@@ -51,7 +51,7 @@ public class GameTests
         Assert.False(Gc.gameOver);
     }
 
-    [Fact] // job 5
+    [Fact]
     public void Level2_Turns_ChangesSpeedAndDirection_PopsInBalls()
     {
         using var p = new Play();
@@ -81,7 +81,7 @@ public class GameTests
         Assert.True(Board.balls.Count > 1, "a ball pops in every 0.5 s");
     }
 
-    [Fact] // job 6: shots at x = 0 miss a board lying off to the left
+    [Fact] // shots at x = 0 miss a board lying off to the left
     public void Misses_SixShowAHint_OutOfBallsFails()
     {
         using var p = new Play();
@@ -102,7 +102,7 @@ public class GameTests
         Assert.Equal(1, PlayerProfile.maxReachedLevel);
     }
 
-    [Fact] // job 6: each board is turned so that its one ball stands straight above the thrower
+    [Fact] // each board is turned so that its one ball stands straight above the thrower
     public void PlacedBall_Beyond6Warns_Beyond69Fails_DullCellFails()
     {
         using var p = new Play();
@@ -125,7 +125,7 @@ public class GameTests
         Assert.True((Board.map[10][9].ball ?? Board.map[11][9].ball) != null);
     }
 
-    [Fact] // job 7
+    [Fact]
     public void LastExitBallPopped_SavesStarsAndNextLevel_ShowsEndScreen()
     {
         using var p = new Play();
@@ -139,7 +139,7 @@ public class GameTests
         Assert.Equal(2, PlayerProfile.readMaxReachedLevel());
     }
 
-    [Fact] // job 7's rule: one shot wins with 4 balls left
+    [Fact] // one shot wins with 4 balls left
     public void Stars_FromBallsLeftAgainstThresholds()
     {
         foreach (var (rules, left, stars) in new[] {
@@ -154,7 +154,7 @@ public class GameTests
         }
     }
 
-    [Fact] // job 8
+    [Fact]
     public void EndScreen_ClipLoops_CloseParks_ShareGif_Replay_Home_Continue()
     {
         using var p = new Play();

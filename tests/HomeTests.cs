@@ -11,7 +11,7 @@ public class HomeTests
     static int Count(string s, string part) => (s.Length - s.Replace(part, "").Length) / part.Length;
     static string Text(string name) => Obj(name).GetComponent<Text>().text;
 
-    [Fact] // job 1, and issue 2: through the splash to MainScene's home with level 1
+    [Fact] // through the splash to MainScene's home with level 1
     public void Splash_PicksAndKeepsLanguage_ShowsTitle_ThenHome()
     {
         using var p = new Play();
@@ -40,7 +40,7 @@ public class HomeTests
         Assert.Null(RenderTexture.active);
     }
 
-    [Fact] // job 2
+    [Fact]
     public void LevelArrows_StepWithinReach_ReloadOnceAfterLastStep_StarsAndMoreToCome()
     {
         using var p = new Play();
@@ -82,7 +82,7 @@ public class HomeTests
         Assert.Equal(1, Gc.currentLevel);
     }
 
-    [Fact] // job 3
+    [Fact]
     public void PlayButton_RefusedAtMaxLevel_ElseZoomsIn_Records_ShowsNextColour()
     {
         using var p = new Play();
@@ -106,7 +106,7 @@ public class HomeTests
         Assert.True(Board.colorsLeft[colour] > 0);
     }
 
-    [Fact] // job 9
+    [Fact]
     public void ShareButton_WritesA1200x618Png_ThenOpensTheChooserWithIt()
     {
         using var p = new Play();
@@ -122,7 +122,7 @@ public class HomeTests
         Assert.Contains("file://" + png, line);
     }
 
-    [Fact] // job 10
+    [Fact]
     public void Rate_OpensStore_Leaderboard_SignsInOnce()
     {
         using var p = new Play();
@@ -133,7 +133,7 @@ public class HomeTests
         Assert.Equal(2, Count(p.Out, "Social: leaderboard shown"));
     }
 
-    [Fact] // job 11
+    [Fact]
     public void Settings_SoundAdsLanguageKept_LinksOpen_RemoveAdsFails_CornerCloses()
     {
         using var p = new Play();

@@ -7,7 +7,7 @@ using static Play;
 
 public class SupportTests
 {
-    [Fact] // job 13
+    [Fact]
     public void BLogger_PutsEachMessageOnItsOwnLine()
     {
         using var p = new Play();
@@ -18,7 +18,7 @@ public class SupportTests
         Assert.Equal(new[] { "a", "b" }, lines.Skip(lines.Length - 2));
     }
 
-    [Fact] // job 14
+    [Fact]
     public void SceneHelpers_LayerOnAllDescendants_FontScalesWithScreenHeight()
     {
         using var p = new Play();
@@ -30,7 +30,7 @@ public class SupportTests
         Assert.Equal(0, Obj("Settings").layer);
     }
 
-    [Fact] // issue 4's rules
+    [Fact]
     public void Pool_NeverHandsOutOneObjectTwice_MissingTextFallsBack()
     {
         using var p = new Play();
